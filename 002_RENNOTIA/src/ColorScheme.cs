@@ -1,0 +1,12 @@
+namespace RENNOTIA
+{
+    /// <summary>
+    /// How colours are derived for a scheme.
+    /// </summary>
+    public enum ColorScheme
+    {
+        Monochrome,
+        Complimentary,
+        Triad,       
+    }
+}

@@ -1,0 +1,12 @@
+namespace RENNOTIA
+{
+    /// <summary>
+    /// How a pattern behaves past its ends.
+    /// </summary>
+    public enum PatternRepeatType
+    {
+        Tile,
+        Mirror,
+        Clamp
+    }
+}

@@ -1,0 +1,13 @@
+namespace RENNOTIA
+{
+    /// <summary>
+    /// Primary weapons the player can carry.
+    /// </summary>
+    public enum PlayerWeaponType
+    {
+        Standard,
+        Wave,
+        Laser,
+        Lightning
+    }
+}
