@@ -1,4 +1,3 @@
-using System.Runtime.Remoting.Messaging;
 using Microsoft.Xna.Framework;
 
 namespace ObtaZo

@@ -160,7 +160,7 @@ namespace RENNOTIA
 				emitter.Color = Color.SkyBlue;
 				emitter.Respawn();
 			}
-			else if (weaponType == PlayerWeaponType.Cannon)
+			else if (weaponType == PlayerWeaponType.Standard)
 			{
 				hueShift = -45;
 				emitter.Color = Color.Orange;

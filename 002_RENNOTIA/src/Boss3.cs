@@ -1,8 +1,6 @@
 using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using ObtaZo.Graphics;
-using SG.Particles;
 using RENNOTIA.Squad;
 using Microsoft.Xna.Framework.Input;
 

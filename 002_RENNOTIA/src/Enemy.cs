@@ -141,7 +141,7 @@ namespace RENNOTIA {
                 if(repeatType == PatternRepeatType.Clamp) {
                     index = enemyTypes.Length - 1;
                     indexDirection = 0;
-                } else if(repeatType == PatternRepeatType.Loop) {
+                } else if(repeatType == PatternRepeatType.Tile) {
                     index = 0;
                 } else if(repeatType == PatternRepeatType.Mirror) {
                     // A single-element array cannot bounce, so it stays at index 0 instead of
@@ -907,7 +907,7 @@ namespace RENNOTIA {
         #region Drawing
 
         public override void Draw(GameTime gameTime) {
-            if (ShipGame.GameState == GameState.Login) {
+            if (ShipGame.GameState == GameState.MainMenu) {
                 return;
             }
 

@@ -129,7 +129,7 @@ namespace RENNOTIA
 
         public override void Draw(GameTime gameTime)
         {
-            if (ShipGame.GameState == GameState.PickingTrigger) return;
+            if (ShipGame.GameState == GameState.MainMenu) return;
 
             if (Dead || !Enabled) return;
 

@@ -13,7 +13,7 @@ namespace RENNOTIA
     {
         #region Fields
 
-        protected float f = 1f;
+        protected float scale = 1f;
         protected bool dead = false;
         protected bool giveEnabled = true;
         protected BoundingSphere boundingSphere;
@@ -67,11 +67,11 @@ namespace RENNOTIA
         {
             get
             {
-                return f;
+                return scale;
             }
             set
             {
-                f = value;
+                scale = value;
             }
         }
 

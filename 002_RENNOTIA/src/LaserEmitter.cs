@@ -389,7 +389,7 @@ namespace RENNOTIA
         public override void Draw(GameTime gameTime)
         {
             // Paused frames draw nothing at all, not even a frozen image of the shots.
-            if (this.ShipGame.GameState == GameState.Pause)
+            if (this.ShipGame.GameState == GameState.Paused)
             {
                 return;
             }

@@ -121,7 +121,7 @@ namespace RENNOTIA
 
 		public override void Draw(GameTime gameTime)
 		{
-			if (ShipGame.GameState == GameState.Loading)
+			if (ShipGame.GameState == GameState.MainMenu)
 				return;
 			if (!active)
 				return;

@@ -5,7 +5,6 @@ using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using Microsoft.Xna.Framework.Media;
 using ObtaZo;
 
 namespace RENNOTIA
@@ -124,8 +123,8 @@ namespace RENNOTIA
 
         public float Scale
         {
-            get { return f; }
-            set { f = value; }
+            get { return scale; }
+            set { scale = value; }
         }
 
         public override bool Dead
@@ -192,13 +191,13 @@ namespace RENNOTIA
             modelBoundingSphere = model.Meshes[0].BoundingSphere;
 
             boundingSphere.Center = Vector3.Transform(modelBoundingSphere.Center, Transform);
-            boundingSphere.Radius = modelBoundingSphere.Radius*f;
+            boundingSphere.Radius = modelBoundingSphere.Radius*scale;
         }
 
         public void Respawn()
         {
             // Scale is reset to 10 on every respawn, replacing any value set through Scale.
-            f = 10;
+            scale = 10;
             HP = 50;
             // X and Y fall within roughly a quarter field either side of centre; Z is 2000 to 3999
             // units ahead. With FieldWidth 800, X ranges about -200 to +199.
@@ -229,7 +228,7 @@ namespace RENNOTIA
             UpdateCurrentTransform();
 
             boundingSphere.Center = Vector3.Transform(modelBoundingSphere.Center, Transform);
-            boundingSphere.Radius = modelBoundingSphere.Radius * f;
+            boundingSphere.Radius = modelBoundingSphere.Radius * scale;
 
         }
 
@@ -247,7 +246,7 @@ namespace RENNOTIA
             // Scale first, then X, Y, Z rotations, then translation; reordering would scale or
             // rotate around the wrong point.
             currentTransform = 
-                Matrix.CreateScale(f) *
+                Matrix.CreateScale(scale) *
                 Matrix.CreateRotationX(MathHelper.ToRadians(xRotation)) *
                 Matrix.CreateRotationY(MathHelper.ToRadians(yRotation)) *
                 Matrix.CreateRotationZ(MathHelper.ToRadians(zRotation)) *
@@ -276,7 +275,7 @@ namespace RENNOTIA
             zRotation += zRotationVelocity * timeMult;
 
             boundingSphere.Center = Vector3.Transform(modelBoundingSphere.Center, Transform);
-            boundingSphere.Radius = modelBoundingSphere.Radius * f;
+            boundingSphere.Radius = modelBoundingSphere.Radius * scale;
 
             // Cleared each frame so a flash only shows while one of the branches below sets it.
             colorizeAmt = 0;

@@ -113,7 +113,7 @@ namespace RENNOTIA
             if (rotationAnimation.Running) rotation = rotationAnimation.GetNext();
                 UpdateCurrentTransform();
             boundingSphere.Center = Vector3.Transform(modelSpaceBoundingSphere.Center, currentTransform);
-            boundingSphere.Radius = modelSpaceBoundingSphere.Radius * f;
+            boundingSphere.Radius = modelSpaceBoundingSphere.Radius * scale;
             boundingBox = scaledBoundingBox;
             boundingBox.Max += position;
             boundingBox.Min += position;

@@ -491,7 +491,7 @@ namespace RENNOTIA
 
         public override void Draw(GameTime gameTime)
         {
-            if (ShipGame.GameState == GameState.Title) return;
+            if (ShipGame.GameState == GameState.MainMenu) return;
 
             if (Dead)
                 return;

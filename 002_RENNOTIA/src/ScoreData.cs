@@ -51,16 +51,9 @@ namespace RENNOTIA
         /// </summary>
         private void UpdateMyString()
         {
-            // Reads the builder's private string field through reflection instead of calling
-            // ToString. sbCapacity starts at 0 while a new builder has a non-zero capacity, so the
-            // first call always fetches. After that the field is fetched again only when Capacity
-            // changes, which happens when the builder grows.
-            if (sb.Capacity != sbCapacity)
-            {
-                // grab the value from the StringBuilder
-                myString = (string)sb.GetType().GetField("m_StringValue", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(sb);
-                sbCapacity = sb.Capacity;
-            }
+            // This runtime's StringBuilder holds no string of its own to share, so the text is
+            // copied out on every change.
+            myString = sb.ToString();
         }
 
         /// <summary>

@@ -2358,17 +2358,17 @@ namespace RENNOTIA
         private void CreateFormationPatterns()
         {
             formationPatterns = new FormationPattern[11];
-            formationPatterns[0] = new FormationPattern(PatternRepeatType.Sequence, new int[] { 3 }, true);
-            formationPatterns[1] = new FormationPattern(PatternRepeatType.Sequence, new int[] { 3, 4 }, false);
-            formationPatterns[2] = new FormationPattern(PatternRepeatType.Sequence, new int[] { 4 }, true);
+            formationPatterns[0] = new FormationPattern(PatternRepeatType.Tile, new int[] { 3 }, true);
+            formationPatterns[1] = new FormationPattern(PatternRepeatType.Tile, new int[] { 3, 4 }, false);
+            formationPatterns[2] = new FormationPattern(PatternRepeatType.Tile, new int[] { 4 }, true);
             formationPatterns[3] = new FormationPattern(PatternRepeatType.Mirror, new int[] { 3, 4, 6 }, false);
-            formationPatterns[4] = new FormationPattern(PatternRepeatType.Sequence, new int[] { 4, 6 }, false);
-            formationPatterns[5] = new FormationPattern(PatternRepeatType.Sequence, new int[] { 6 }, true);
+            formationPatterns[4] = new FormationPattern(PatternRepeatType.Tile, new int[] { 4, 6 }, false);
+            formationPatterns[5] = new FormationPattern(PatternRepeatType.Tile, new int[] { 6 }, true);
             formationPatterns[6] = new FormationPattern(PatternRepeatType.Mirror, new int[] { 2, 3, 4 }, false);
-            formationPatterns[7] = new FormationPattern(PatternRepeatType.Sequence, new int[] { 2, 4 }, false);
-            formationPatterns[8] = new FormationPattern(PatternRepeatType.Sequence, new int[] { 3, 6 }, false);
-            formationPatterns[9] = new FormationPattern(PatternRepeatType.Sequence, new int[] { 2 }, true);
-            formationPatterns[10] = new FormationPattern(PatternRepeatType.Sequence, new int[] { -1 }, false);
+            formationPatterns[7] = new FormationPattern(PatternRepeatType.Tile, new int[] { 2, 4 }, false);
+            formationPatterns[8] = new FormationPattern(PatternRepeatType.Tile, new int[] { 3, 6 }, false);
+            formationPatterns[9] = new FormationPattern(PatternRepeatType.Tile, new int[] { 2 }, true);
+            formationPatterns[10] = new FormationPattern(PatternRepeatType.Tile, new int[] { -1 }, false);
         }
 
 		/// <summary>
@@ -2882,7 +2882,7 @@ namespace RENNOTIA
         public void SetBlendMode(BlendModes blendMode)
         {
             // Alpha is checked by itself. The else chain below starts at Additive.
-            if (blendMode == BlendModes.Alpha)
+            if (blendMode == BlendModes.Default)
             {
                 GraphicsDevice.RenderState.SourceBlend = Blend.SourceAlpha;
                 GraphicsDevice.RenderState.DestinationBlend = Blend.InverseSourceAlpha;

@@ -204,7 +204,7 @@ namespace RENNOTIA
 
         public override void Draw(GameTime gameTime)
         {
-            if (ShipGame.GameState == GameState.Title) return;
+            if (ShipGame.GameState == GameState.MainMenu) return;
 
             base.Draw(gameTime);
 

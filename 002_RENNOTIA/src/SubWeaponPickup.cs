@@ -106,7 +106,7 @@ namespace RENNOTIA
             subWeaponType = (SubWeaponType)(ShipGame.Random.Next() % 3);
             playerDirection = Vector3.Zero;
 
-            if (subWeaponType == SubWeaponType.Missile)
+            if (subWeaponType == SubWeaponType.Rocket)
             {
                 emitter.Color = Color.OrangeRed;
                 emitter.Respawn();
@@ -189,7 +189,7 @@ namespace RENNOTIA
 
         public override void Draw(GameTime gameTime)
         {
-            if (ShipGame.GameState == GameState.Menu) return;
+            if (ShipGame.GameState == GameState.MainMenu) return;
             if (!active) return;
 
             foreach (ModelMesh mesh in model.Meshes)
