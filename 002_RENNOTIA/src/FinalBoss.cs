@@ -109,17 +109,17 @@ namespace RENNOTIA
 
             // Bone names are fixed by the FinalBossTriad model. Dummy11 to Dummy26 are the rocket
             // mounts and Dummy27 to Dummy30 the laser mounts. UpdateContent must fill
-            // bonePositions before this runs, or the lookup throws.
+            // bonePositions before this runs.
             for (int i = 0; i < 16; i++)
-                rocketTransforms[i] = bonePositions["Dummy" + (11 + i).ToString()];
+                rocketTransforms[i] = BonePosition("Dummy" + (11 + i).ToString());
             for (int i = 0; i < 4; i++)
-                laserTransforms[i] = bonePositions["Dummy" + (27 + i).ToString()];
+                laserTransforms[i] = BonePosition("Dummy" + (27 + i).ToString());
 
             // The lightning mounts are not in order: bones 01, 02, 07 and 08.
-            lightningTransforms[0] = bonePositions["Dummy01"];
-            lightningTransforms[1] = bonePositions["Dummy02"];
-            lightningTransforms[2] = bonePositions["Dummy07"];
-            lightningTransforms[3] = bonePositions["Dummy08"];
+            lightningTransforms[0] = BonePosition("Dummy01");
+            lightningTransforms[1] = BonePosition("Dummy02");
+            lightningTransforms[2] = BonePosition("Dummy07");
+            lightningTransforms[3] = BonePosition("Dummy08");
 
             beamSound = Game.Content.Load<SoundEffect>("SFX//New//beamWave");
             beamSoundInstance = beamSound.CreateInstance();
@@ -296,6 +296,18 @@ namespace RENNOTIA
             bonePositions = new Dictionary<string, Matrix>();
             for (int index = 0; index < bone.Children.Count; index++)
                 bonePositions[bone.Children[index].Name] = bone.Children[index].Transform;
+        }
+
+        /// <summary>
+        /// The transform of the named bone, or the model's origin when the model has no such bone
+        /// (the content placeholder)
+        /// </summary>
+        private Matrix BonePosition(string name)
+        {
+            Matrix transform;
+            if (bonePositions.TryGetValue(name, out transform))
+                return transform;
+            return Matrix.Identity;
         }
 
         public void End()

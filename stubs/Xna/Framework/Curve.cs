@@ -1,5 +1,4 @@
 // Stand-in for the XNA Framework 3.1: keyed value curves (real evaluation).
-using System;
 using System.Collections.Generic;
 
 namespace Microsoft.Xna.Framework

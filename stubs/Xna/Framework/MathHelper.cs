@@ -1,4 +1,4 @@
-// Stand-in for the XNA Framework 3.1: angle helpers (real).
+// Stand-in for the XNA Framework 3.1: angle and clamp helpers (real).
 using System;
 
 namespace Microsoft.Xna.Framework

@@ -13,7 +13,7 @@ namespace Microsoft.Xna.Framework.Graphics
         readonly SamplerState[] samplerStates = new SamplerState[16];
 
         /// <summary>The strings drawn with SpriteBatch.DrawString this frame, each with its font's asset name.</summary>
-        internal readonly List<string> DrawnText = new List<string>();
+        public readonly List<string> DrawnText = new List<string>();
 
         internal GraphicsDevice()
         {
