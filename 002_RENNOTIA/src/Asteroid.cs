@@ -263,8 +263,9 @@ namespace RENNOTIA
             dead = false;
             exploded = false;
 
-            // Transform still holds the matrix from the last UpdateCurrentTransform, not the new
-            // position. The next Update recomputes both.
+            // The transform is brought to the new position first, so that the bounding sphere
+            // leaves the spot where the asteroid was hit.
+            UpdateCurrentTransform();
             boundingSphere.Center = Vector3.Transform(modelBoundingSphere.Center, Transform);
             boundingSphere.Radius = modelBoundingSphere.Radius * scale;
         }

@@ -135,7 +135,7 @@ namespace RENNOTIA {
             // pattern of {a,b,c} yields a,b,c,b,a,b,c...
             if(index < 0) {
                 indexDirection = 1;
-                index = 0;
+                index = 1;
             }
             if(index >= enemyTypes.Length) {
                 if(repeatType == PatternRepeatType.Clamp) {

@@ -69,11 +69,11 @@ namespace Tests.Game
             using (GameDriver driver = new GameDriver())
             {
                 // as Program.Main sets it from its first argument
-                driver.Game.StartLevel = 5;
+                driver.Game.StartLevel = 1;
                 driver.StartPlaying();
 
-                Assert.Equal(5, driver.Game.Level.Index);
-                Assert.Equal("6", driver.Game.HUD.Level);
+                Assert.Equal(1, driver.Game.Level.Index);
+                Assert.Equal("2", driver.Game.HUD.Level);
             }
         }
 
