@@ -19,7 +19,7 @@ namespace Tests.Game
         const string Selected = "[fonts/pinkglowselected] ";
 
         /// <summary>Runs the action with standard output caught, where the stand-in writes message boxes and the marketplace.</summary>
-        static string Output(Action action)
+        internal static string Output(Action action)
         {
             TextWriter console = Console.Out;
             StringWriter output = new StringWriter();

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using Microsoft.Xna.Framework;
@@ -17,23 +16,6 @@ namespace Tests.Game
         static readonly Vector2 Down = new Vector2(0, -1);
 
         const string Selected = "[fonts/pinkglowselected] ";
-
-        /// <summary>Runs the action with standard output caught, where the stand-in writes message boxes.</summary>
-        static string Output(Action action)
-        {
-            TextWriter console = Console.Out;
-            StringWriter output = new StringWriter();
-            Console.SetOut(output);
-            try
-            {
-                action();
-            }
-            finally
-            {
-                Console.SetOut(console);
-            }
-            return output.ToString();
-        }
 
         [Fact]
         public async Task PauseMenuResumesHelpsReturnsToMainAndExits()
@@ -92,7 +74,7 @@ namespace Tests.Game
                 // the third level first, as Program sets it from its argument
                 driver.Game.StartLevel = 2;
                 int lastWave = 1;
-                string output = Output(() =>
+                string output = MenuTests.Output(() =>
                 {
                     driver.StartPlaying();
                     Assert.Equal("3", driver.Game.HUD.Level);
