@@ -37,12 +37,7 @@ namespace Tests.Game
 
         public RENNOTIA.Menu.Menu TitleMenu
         {
-            get { return Menu("START"); }
-        }
-
-        public RENNOTIA.Menu.Menu Menu(string firstItem)
-        {
-            return Game.Components.OfType<RENNOTIA.Menu.Menu>().First(m => m.Items[0].Text == firstItem);
+            get { return Game.Components.OfType<RENNOTIA.Menu.Menu>().First(m => m.Items[0].Text == "START"); }
         }
 
         public void Tick(int frames = 1)
