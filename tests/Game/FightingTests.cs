@@ -175,14 +175,19 @@ namespace Tests.Game
             }
         }
 
-        /// <summary>Kills the nearest ship ahead with a blast, as a grenade does, and gives it.</summary>
+        /// <summary>
+        /// Kills the nearest ship ahead that has nothing else near it with a blast, as a grenade
+        /// does, and gives it; the blast takes no second kill into the chain.
+        /// </summary>
         internal static Enemy Kill(GameDriver d)
         {
             for (int frame = 0; frame < 300; frame++)
             {
                 float z = d.Game.Player.Position.Z;
                 int killed = d.Game.Level.TotalKilled;
-                Enemy target = d.Game.Enemies.Where(e => !e.Dead && e.Position.Z < z - 30 && e.Position.Z > z - 1000)
+                Enemy target = d.Game.Enemies.Where(e => !e.Dead && e.Position.Z < z - 30 && e.Position.Z > z - 1000
+                        && !d.Game.Components.OfType<GameObject>().Any(o => o != e && !o.Dead
+                            && o.BoundingSphere.Intersects(new BoundingSphere(e.Position, 3 * e.BoundingSphere.Radius))))
                     .OrderByDescending(e => e.Position.Z).FirstOrDefault();
                 if (target != null)
                 {
@@ -219,7 +224,7 @@ namespace Tests.Game
         }
 
         /// <summary>Places a pooled enemy of the preset with the given id straight ahead of the ship, holding still.</summary>
-        static Enemy PlaceEnemy(GameDriver d, int id, float ahead)
+        internal static Enemy PlaceEnemy(GameDriver d, int id, float ahead)
         {
             Enemy enemy = d.Game.GetEnemy(int.MaxValue, id);
             enemy.Spawn(d.Game.Player.Position - new Vector3(0, 0, ahead), null);

@@ -53,13 +53,13 @@ namespace Tests.Game
         {
             using (GameDriver driver = new GameDriver())
             {
-                // spare lives (the OPTIONS value) for deaths while firing until a kill scores
-                driver.Game.StartLives = 5;
                 driver.StartPlaying();
                 Player player = driver.Game.Player;
+                Enemy target = FightingTests.PlaceEnemy(driver, 3, 400);
                 driver.Hold(Buttons.A);
-                driver.TickUntil(() => player.Score > 0, 10000);
+                driver.TickUntil(() => target.Dead, 60);
                 driver.Release();
+                Assert.True(player.Score > 0);
 
                 int lives = Lives(driver);
                 Die(driver);
