@@ -76,9 +76,9 @@ namespace RENNOTIA
 				asteroid.ContentName = contentName;
 				asteroids[i] = asteroid;
 				asteroids[i].Index = i;
-				// The strict > excludes the asteroid at FarAsteroidStartIndex itself, and spare
-				// slots are never far.
-				asteroid.Far = (i > FarAsteroidStartIndex && i < numAsteroids);
+				// FarAsteroids asteroids from FarAsteroidStartIndex on are far, and spare slots are
+				// never far.
+				asteroid.Far = (i >= FarAsteroidStartIndex && i < numAsteroids);
 
 				if (i >= numAsteroids)
 					asteroids[i].AutoRespawn = false;
@@ -95,7 +95,8 @@ namespace RENNOTIA
 			for (int i = 0; i < asteroids.Length; i++)
 			{
 				//The specified number of asteroids are marked as "far".
-				bool far = (i > FarAsteroidStartIndex);
+				bool far = (i >= FarAsteroidStartIndex && i < numAsteroids);
+				asteroids[i].Far = far;
 
 				//Respawn
 				asteroids[i].Respawn();
@@ -191,10 +192,10 @@ namespace RENNOTIA
 
 					//Spawn this asteroid.
 					asteroids[i].Scale = scale;
-					// Spreads fragments by 60 degrees per slot index, so adjacent slots point six
-					// ways around Z.
+					// Spreads fragments by 60 degrees per fragment spawned, so the six point six
+					// ways around Z whichever slots they take.
 					asteroids[i].Direction = Vector3.Transform(direction,
-						Matrix.CreateRotationZ(MathHelper.ToRadians(i * 60)));
+						Matrix.CreateRotationZ(MathHelper.ToRadians(asteroidsSpawned * 60)));
 					asteroids[i].Position = asteroid.BoundingSphere.Center + asteroids[i].Direction;
 					asteroids[i].AutoRespawn = false;
 

@@ -277,7 +277,6 @@ namespace RENNOTIA
 
 			if (!active)
 				return;
-			emitter.Update(gameTime);
 			
 			//Rotate the model around all 3 axes.
 			float elapsedTime = (float) gameTime.ElapsedGameTime.TotalSeconds * 50;

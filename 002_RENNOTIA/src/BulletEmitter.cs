@@ -252,8 +252,7 @@ namespace RENNOTIA
         return;
       }
 
-      // Every slot is drawn, inactive ones included; their identity transform draws the model at
-      // the origin at unit scale.
+      // Every slot is drawn, inactive ones included; their zero-scale transform draws nothing.
       instanceModel.DrawInstances(instanceTransforms, ShipGame.ViewMatrix, ShipGame.ProjectionMatrix);
       if (enableSmokeTrail)
       {
@@ -273,9 +272,15 @@ namespace RENNOTIA
         pointSprite.Begin();
         pointSprite.CurrentTechnique.Passes[0].Begin();
         GraphicsDevice.VertexDeclaration = pointSpriteVertexDeclaration;
-        // All trail points of every slot are drawn, including those of dead bullets and slots
-        // never used.
-        GraphicsDevice.DrawUserPrimitives<VertexPositionTexture>(PrimitiveType.PointList, smokeTrailVertices, 0, smokeTrailVertices.Length);
+        // Only the trail points of live bullets are drawn, so dead bullets and slots never used
+        // leave no smoke.
+        for (int index = 0; index < bullets.Length; ++index)
+        {
+          if (bullets[index] != null && !bullets[index].Dead)
+          {
+            GraphicsDevice.DrawUserPrimitives<VertexPositionTexture>(PrimitiveType.PointList, smokeTrailVertices, index * trailLength, trailLength);
+          }
+        }
         
         pointSprite.CurrentTechnique.Passes[0].End();
         pointSprite.End();
@@ -314,6 +319,14 @@ namespace RENNOTIA
         bullets[addBulletIndex].Reset(position, color, direction, scale, maxAge, damageMultiplier, wave, damage * damageMultiplier);
         bullets[addBulletIndex].Grenade = grenade;
         bullets[addBulletIndex].Rotation = rotation;
+      }
+      if (enableSmokeTrail)
+      {
+        // The slot's trail starts at the new shot, not where its last shot was.
+        for (int i = 0; i < trailLength; ++i)
+        {
+          smokeTrailVertices[addBulletIndex * trailLength + i].Position = position;
+        }
       }
       addBulletIndex = (addBulletIndex + 1) % maxBullets;
     }
@@ -434,9 +447,9 @@ namespace RENNOTIA
         }
         else
         {
-          // Dead or empty slots get identity so that stale transforms from earlier shots aren't
-          // drawn.
-          instanceTransforms[index] = Matrix.Identity;
+          // Dead or empty slots get a zero scale so that neither stale transforms from earlier
+          // shots nor a model at the origin are drawn.
+          instanceTransforms[index] = Matrix.CreateScale(0);
         }
       }
       base.Update(gameTime);

@@ -60,8 +60,8 @@ namespace RENNOTIA
         }
         public void Draw(GameTime gameTime)
         {
-            // Additive blending, so the 160 alpha black quad adds nothing to the colour.
-            ShipGame.SpriteBatch.Begin(SpriteBlendMode.Additive, SpriteSortMode.BackToFront, SaveStateMode.SaveState);
+            // Alpha blending, so the 160 alpha black quad darkens the scene behind the panels.
+            ShipGame.SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.BackToFront, SaveStateMode.SaveState);
             ShipGame.SpriteBatch.Draw(solid, new Rectangle(0, 0, 1280, 720), null, new Color((byte)0, (byte)0, (byte)0, (byte)160), 0, Vector2.Zero, SpriteEffects.None, 1f);
 
             Vector2 size = new Vector2(800, 500);

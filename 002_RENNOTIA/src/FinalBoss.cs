@@ -651,12 +651,11 @@ namespace RENNOTIA
                 }
 
                 // In heal mode HP rises by one every frame and by one more each time the 100 ms
-                // heal timer restarts; only the timed step is capped at MaxHP, so the per-frame
-                // step can push HP above it.
+                // heal timer restarts; both steps are capped at MaxHP.
                 if (healMode)
                 {
                     BeamsActive = false;
-                    HP += 1;
+                    HP = (int)Math.Min(MaxHP, HP + 1.0f);
 
                     if (healTimer.Running)
                         healTimer.Update(gameTime);

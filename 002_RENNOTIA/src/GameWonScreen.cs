@@ -76,9 +76,9 @@ namespace RENNOTIA
 
 
         public void Draw(GameTime gameTime) {
-			ShipGame.SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.SaveState);
+			ShipGame.SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Immediate, SaveStateMode.SaveState);
 			// Wrap addressing lets the negative, ever-decreasing source X of the background tile
-			// instead of clamping.
+			// instead of clamping; Immediate mode keeps it, where a deferred flush resets it.
 			Game.GraphicsDevice.SamplerStates[0].AddressU = TextureAddressMode.Wrap;
 			Game.GraphicsDevice.SamplerStates[0].AddressV = TextureAddressMode.Wrap;
 

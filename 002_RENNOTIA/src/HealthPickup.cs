@@ -179,7 +179,6 @@ namespace RENNOTIA
 				return;
 
 			
-			emitter.Update(gameTime);
 
 			// rotate the health "cube"
 			float timeMult = (float)gameTime.ElapsedGameTime.TotalSeconds * 50;

@@ -20,7 +20,7 @@ namespace RENNOTIA
 
 		/// <summary> Whether or not the alpha should fade out </summary>
 		bool alphaFade;
-		public bool AlphaFade { get { return alphaFade; } set { alphaFade = value; } }
+		public bool AlphaFade { get { return alphaFade; } set { alphaFade = value; resendParams = true; } }
 
 		/// <summary> variance of the color in RGBA tetrad</summary>
 		Vector4 colorVariance = new Vector4(0, 0, 0, 1);
@@ -200,10 +200,10 @@ namespace RENNOTIA
 				
 			}
 			int stride = ParticleVertex.SizeInBytes;
-			// NoOverwrite lets the driver keep drawing from the buffer while the whole range is
-			// rewritten.
+			// Discard gives the whole range a fresh buffer, so the driver can keep drawing from the
+			// old one while it is rewritten.
 			vertexBuffer.SetData(0, vertices, 0, 
-				maxParticles, stride, SetDataOptions.NoOverwrite);
+				maxParticles, stride, SetDataOptions.Discard);
 		}
 
 		/// <summary>
@@ -304,7 +304,7 @@ namespace RENNOTIA
 			int stride = ParticleVertex.SizeInBytes;
 
 			vertexBuffer.SetData(0, vertices, 0, maxParticles, 
-				stride, SetDataOptions.NoOverwrite);
+				stride, SetDataOptions.Discard);
 		}
 
 		/// <summary>

@@ -230,10 +230,6 @@ namespace RENNOTIA
         /// <param name="gameTime">The current gametime</param>
         public void Update(GameTime gameTime)
         {
-            // The emitter is updated a second time below, after its position is moved, so it
-            // effectively runs twice per frame.
-            emitter.Update(gameTime);
-
             // Rotation rates are frame-rate independent. For example, at 60 fps the factor is
             // about 0.833, so a rate of 1 turns the model 50 degrees per second.
             float VELOCITY_SCALE = (float)gameTime.ElapsedGameTime.TotalSeconds * 50f;

@@ -51,8 +51,9 @@ namespace RENNOTIA
             vertexBuffer = mesh.VertexBuffer;
             indexBuffer = mesh.IndexBuffer;
             primitiveCount = part.PrimitiveCount;
-            // Indices are 16-bit, so the index count is half the buffer's byte size.
-            indexCount = indexBuffer.SizeInBytes / 2;
+            // Three indices per triangle of this part, so each copy matches what a draw of
+            // primitiveCount triangles reads.
+            indexCount = primitiveCount * 3;
             vertexDeclaration = part.VertexDeclaration;
             vertexCount = part.NumVertices;
             vertexStride = part.VertexStride;
@@ -161,9 +162,9 @@ namespace RENNOTIA
             device.Vertices[0].SetSource(vertexBuffer, 0, vertexStride);
             device.Indices = indexBuffer;
 
-            // The technique is looked up by the enum's name once; later calls keep it even if
+            // The technique is looked up by the enum's name on the first call and again whenever
             // another technique is passed.
-            if (techniqueChanged)
+            if (techniqueChanged || effect.CurrentTechnique != effect.Techniques[instancingTechnique.ToString()])
             {
                 string technique = instancingTechnique.ToString();
                 effect.CurrentTechnique = effect.Techniques[technique];

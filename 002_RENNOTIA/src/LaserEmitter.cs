@@ -328,18 +328,20 @@ namespace RENNOTIA
             indexCount = indexBuffer.SizeInBytes / 2;
             vertexCount = 4;
 
+            vertexDeclaration.Dispose();
             vertexDeclaration = new VertexDeclaration(
                 device, VertexPositionTexture.VertexElements);
 
             // Has to run after indexCount and vertexCount are set, since it reads both.
             ReplicateIndexData(device);
 
-            // Sized per pool slot, so shot i is always drawn with transform i.
+            // Sized per pool slot, so shot i is always drawn with transform i; empty slots get a
+            // zero scale and draw nothing.
             instanceTransforms = new Matrix[maxLasers];
             instanceTransformsColor = new MatrixColor[maxLasers];
             for (int i = 0; i < instanceTransforms.Length; i++)
             {
-                instanceTransforms[i] = Matrix.Identity;
+                instanceTransforms[i] = Matrix.CreateScale(0);
             }
         }
 
@@ -511,7 +513,7 @@ namespace RENNOTIA
 
         /// <summary>
         /// Moves live shots, rebuilds their draw transforms and world-space collision boxes; empty
-        /// or dead slots get the identity transform.
+        /// or dead slots get a zero-scale transform.
         /// </summary>
         public override void Update(GameTime gameTime)
         {
@@ -537,23 +539,23 @@ namespace RENNOTIA
                     instanceTransformsColor[i].matrix = instanceTransforms[i];
 
                     // Very special and inefficient.
-                    Vector3 topLeft = Vector3.Transform(baseBoundingBox.Min, instanceTransformsColor[i].matrix);
+                    // All eight corners are transformed, since after a rotation two opposite
+                    // corners alone can collapse the box on an axis.
+                    Vector3[] corners = baseBoundingBox.GetCorners();
+                    for (int corner = 0; corner < corners.Length; corner++)
+                    {
+                        corners[corner] = Vector3.Transform(corners[corner], instanceTransformsColor[i].matrix);
+                    }
 
-                    Vector3 btmRight = Vector3.Transform(baseBoundingBox.Max, instanceTransformsColor[i].matrix);
-
-                    // The two transformed corners can swap order after rotation, so min and max
-                    // are taken per axis.
-                    Vector3 min = new Vector3(Math.Min(topLeft.X, btmRight.X), Math.Min(topLeft.Y, btmRight.Y), Math.Min(topLeft.Z, btmRight.Z));
-                    Vector3 max = new Vector3(Math.Max(topLeft.X, btmRight.X), Math.Max(topLeft.Y, btmRight.Y), Math.Max(topLeft.Z, btmRight.Z));
-
-                    part.BoundingBox = new BoundingBox(min, max);
+                    part.BoundingBox = BoundingBox.CreateFromPoints(corners);
 
                     instanceTransformsColor[i].color = part.Color.ToVector4();
                 }
                 else
                 {
-                    instanceTransformsColor[i].matrix = Matrix.Identity;
-                    instanceTransforms[i] = Matrix.Identity;
+                    // A zero scale draws nothing, so no quad shows at the origin.
+                    instanceTransformsColor[i].matrix = Matrix.CreateScale(0);
+                    instanceTransforms[i] = Matrix.CreateScale(0);
                 }
             }
 

@@ -148,7 +148,6 @@ namespace RENNOTIA
 				return;
 			if (!active)
 				return;
-			emitter.Update(gameTime);
 			// Rotation velocities count degrees per fiftieth of a second, so the largest value, 2,
 			// turns about 100 degrees per second.
 			float timeDelta = (float)gameTime.ElapsedGameTime.TotalSeconds * 50;

@@ -427,10 +427,11 @@ namespace RENNOTIA
                 return;
             }
 
-            ShipGame.SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.SaveState);
+            ShipGame.SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Immediate, SaveStateMode.SaveState);
 
             // Wrap addressing lets the source rectangle run past the texture's width so the
-            // backdrop tiles endlessly; SaveState restores sampler state at End.
+            // backdrop tiles endlessly; Immediate mode keeps it, where a deferred flush resets it,
+            // and SaveState restores sampler state at End.
             GraphicsDevice.SamplerStates[0].AddressU = TextureAddressMode.Wrap;
             GraphicsDevice.SamplerStates[0].AddressV = TextureAddressMode.Wrap;
 

@@ -292,7 +292,6 @@ namespace RENNOTIA
                     if (autoRespawn)
                         Respawn();
                 }
-                explosion.Update(gameTime);
             }
             else if (detonatedTimer > 0)
             {

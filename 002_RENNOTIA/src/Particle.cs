@@ -250,6 +250,7 @@ namespace RENNOTIA
             this.baseColor = baseColor;
             this.random = random;
             this.positionVariance = positionVariance;
+            this.directionChangeChance = directionChangeChance;
             Respawn();
             // Shortens only the first lifetime by up to 99 ms, so a batch built in the same frame
             // does not die in the same frame. Respawn resets maxAge without this cut, so later
@@ -317,6 +318,7 @@ namespace RENNOTIA
                 color.R = (byte)Math.Min(255, color.R + (byte)(255f * redOffset));
                 color.G = (byte)Math.Min(255, color.G + (byte)(255f * greenOffset));
                 color.B = (byte)Math.Min(255, color.B + (byte)(255f * blueOffset));
+                color.A = (byte)(color.A * alphaModifier);
 
                 // The first active update only stamps the birth time. The particle does not move
                 // that frame, so it is timed from when it became active rather than from when it
@@ -377,6 +379,7 @@ namespace RENNOTIA
             baseCol.R = (byte)Math.Min(255, baseCol.R + (byte)(255f*redOffset));
             baseCol.G = (byte)Math.Min(255, baseCol.G + (byte)(255f*greenOffset));
             baseCol.B = (byte)Math.Min(255, baseCol.B + (byte)(255f*blueOffset));
+            baseCol.A = (byte)(baseCol.A * alphaModifier);
 
             VertexPositionColorTexture[] quad = new VertexPositionColorTexture[6];
 

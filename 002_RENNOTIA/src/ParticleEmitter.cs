@@ -296,7 +296,11 @@ namespace RENNOTIA
     public float Gravity
     {
       get { return gravity; }
-      set { gravity = value; }
+      set
+      {
+        gravity = value;
+        resendParams = true;
+      }
     }
 
     float[] expireAges;
@@ -406,9 +410,9 @@ namespace RENNOTIA
         // The stride is a Vector3 position (12 bytes), three 4-byte fields (a packed color, a
         // float and a second packed color) and a 12-byte direction, giving 40 bytes.
         int setDataLength = VertexPosition.SizeInBytes + 4 + 4 + 4 + 12;
-        // The whole array is re-uploaded, not just the changed slots, and NoOverwrite leaves the
-        // GPU's in-flight data alone during the write.
-        vertexBuffer.SetData<ParticleVertex>(0, vertices, 0, maxParticles, setDataLength, SetDataOptions.NoOverwrite);
+        // The whole array is re-uploaded, not just the changed slots, and Discard gives it a fresh
+        // buffer, leaving the GPU's in-flight data alone during the write.
+        vertexBuffer.SetData<ParticleVertex>(0, vertices, 0, maxParticles, setDataLength, SetDataOptions.Discard);
       }
     }
 
@@ -529,7 +533,7 @@ namespace RENNOTIA
       }
 
       int setDataLength = VertexPosition.SizeInBytes + 4 + 4 + 4 + 12;
-      vertexBuffer.SetData<ParticleVertex>(0, vertices, 0, maxParticles, setDataLength, SetDataOptions.NoOverwrite);
+      vertexBuffer.SetData<ParticleVertex>(0, vertices, 0, maxParticles, setDataLength, SetDataOptions.Discard);
  
     }
 
@@ -575,8 +579,8 @@ namespace RENNOTIA
         /** Only set the effect paramaters once, since we are only using one technique in one pass. */
         if (resendParams)
         {
-          // Only properties whose setters raise resendParams are tracked. Changing Gravity,
-          // Position or BaseDirection alone does not send them again.
+          // Only properties whose setters raise resendParams are tracked. Changing Position or
+          // BaseDirection alone does not send them again.
           particleEffect.Parameters["xTexture"].SetValue(texture);
           particleEffect.Parameters["xMaxAge"].SetValue(baseMaxAge);
           particleEffect.Parameters["xMaxAgeVariance"].SetValue(maxAgeVariance);

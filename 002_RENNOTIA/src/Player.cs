@@ -593,10 +593,10 @@ namespace RENNOTIA
             //If grenade is currently flying, skip everything else and just explode it.
             if (subWeaponType == SubWeaponType.Grenade && grenadeFlying)
             {
-                // The fire handler in Update already added one during chaos, and exploding a
-                // flying grenade consumes nothing, so the extra one is removed here to keep the
-                // stock unchanged.
-                if (chaosTimer.Running)//Chaos gave one back before firing, but exploding consumes none, so take it back
+                // The fire handler in Update already added one during chaos when the stock was above
+                // zero, and exploding a flying grenade consumes nothing, so the extra one is
+                // removed here to keep the stock unchanged.
+                if (chaosTimer.Running && subWeaponInventory > 0)//Chaos gave one back before firing, but exploding consumes none, so take it back
                 {
                     subWeaponInventory--;
                 }

@@ -1349,12 +1349,12 @@ namespace RENNOTIA
                 splashTimer.Update(gameTime);
                 splashScreen.Update(gameTime);
                 gamerServices.Update(gameTime);
-                if (!splashTimer.Running)
+                if (!splashTimer.Running && Components.Contains(splashScreen))
                 {
                     mainMenu.Start();
                     // The splash screen is removed only once its timer stops. A preload that runs
                     // longer keeps this branch active, but it will not start the menu twice,
-                    // because the timer has already stopped.
+                    // because the splash screen is already gone.
                     Components.Remove(splashScreen);
                 }
                 return;
@@ -1943,6 +1943,7 @@ namespace RENNOTIA
                 {
                     if (level.Bosses[j] is FinalBoss)
                     {
+                        collisionNodes.Clear();
                         ocTree.GetCollisionNodes(level.Bosses[j].BoundingSphere, collisionNodes);
                         for (int i = 0; i < collisionNodes.Count; i++)
                         {
@@ -2674,15 +2675,25 @@ namespace RENNOTIA
             // Get the path of the save game
             string filename = Path.Combine(container.Path, "score0001.sav");
 
-			// Open the file
-            FileStream fileStream = File.Open(filename, FileMode.Create);
-
-            XmlSerializer serializer = new XmlSerializer(typeof(ScoreData));
-            serializer.Serialize(fileStream, scoreData);
-            fileStream.Close();
-
-            // Close the container
-            container.Dispose();
+            try
+            {
+                // Open the file
+                FileStream fileStream = File.Open(filename, FileMode.Create);
+                try
+                {
+                    XmlSerializer serializer = new XmlSerializer(typeof(ScoreData));
+                    serializer.Serialize(fileStream, scoreData);
+                }
+                finally
+                {
+                    fileStream.Close();
+                }
+            }
+            finally
+            {
+                // Close the container
+                container.Dispose();
+            }
         }
 
         public void AddDamageSphere(int damage, BoundingSphere boundingSphere, float lifeSpan)

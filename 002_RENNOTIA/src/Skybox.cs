@@ -191,6 +191,8 @@ namespace RENNOTIA
             // A zero time swaps the texture immediately without blending.
             if (transitionTime == 0)
             {
+                // A pending blend is dropped, so it can't bring back the texture it was heading to.
+                this.transitionTime = 0;
                 this.textureContentName = textureContentName;
                 LoadTexture();
                 return;

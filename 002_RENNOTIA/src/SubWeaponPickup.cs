@@ -182,8 +182,7 @@ namespace RENNOTIA
             emitter.BlendMode = BlendModes.Additive;
             emitter.Enabled = false;
 
-            // The emitter is added as a game component and is also updated here, so it may be
-            // updated twice per frame while enabled.
+            // The emitter is added as a game component, which updates and draws it while enabled.
             Game.Components.Add(emitter);
         }
 
@@ -213,7 +212,6 @@ namespace RENNOTIA
             if (!active) return;
 
             direction = new Vector3(0, 0, -ShipGame.Player.Speed * .6f);
-            emitter.Update(gameTime);
 
             // Scales per-frame rotation velocities so they match a 50 fps rate; e.g. at 60 fps the
             // factor is 0.833.

@@ -67,6 +67,13 @@ namespace Tests.Game
                 d.Release();
                 d.Tick(100);
 
+                // a shot turned an eighth of a turn about the vertical is hit as deep as it is wide
+                Quaternion turned = Quaternion.CreateFromAxisAngle(Vector3.Up, MathHelper.PiOver4);
+                player.CurrentBaseWeapon.Add(player.Position, Color.White, Vector3.Forward, Vector3.One, 1000, turned, 1, false);
+                d.Tick();
+                BoundingBox box = player.CurrentBaseWeapon.Lasers.Single(l => l != null && !l.Dead && l.Rotation.Equals(turned)).BoundingBox;
+                Assert.Equal(box.Max.X - box.Min.X, box.Max.Z - box.Min.Z, 3);
+
                 // a ship straight ahead is shot down and scores; one in the way is rammed and costs 15
                 int killed = level.TotalKilled, score = player.Score;
                 Enemy target = PlaceEnemy(d, 3, 400);

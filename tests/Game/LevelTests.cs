@@ -73,6 +73,28 @@ namespace Tests.Game
         }
 
         [Fact]
+        public void SquadsCutShortByThePowerBudgetCountWhenAllTheirShipsAreShotDown()
+        {
+            using (GameDriver driver = new GameDriver())
+            {
+                driver.StartPlaying();
+                Level level = driver.Game.Level;
+                // from here on a squad stops at its first ship
+                level.MaxPower = 1;
+                for (int i = 0; i < 3000 && !level.Complete; i++)
+                {
+                    foreach (Enemy ship in driver.Game.Enemies.Where(s => !s.Dead).ToList())
+                        driver.Game.AddDamageSphere(100000, ship.BoundingSphere, 20);
+                    driver.Tick();
+                }
+                driver.TickUntil(() => driver.Text.Contains(Continue));
+                // the trial's four waves
+                Assert.Contains("] TOTAL WAVES DESTROYED....4", driver.Text);
+                Assert.True(level.TotalSquadsKilled >= 8);
+            }
+        }
+
+        [Fact]
         public void EveryFourthLevelIsABossLevelThatEndsWhenItsBossesDie()
         {
             using (GameDriver driver = StartAt(3))

@@ -128,6 +128,12 @@ namespace RENNOTIA.Menu
         {
             if (!active)
                 return;
+            // Covers the item list shrinking or being replaced since the last update, including by
+            // a Click handler, while the index pointed past its end; checked before any input uses
+            // the index.
+            if (selectedIndex >= items.Count)
+                selectedIndex = 0;
+
             // Read from the one active controller only, so other pads cannot drive the menu.
             GamePadState nodState = GamePad.GetState(ShipGame.ActiveControllerIndex);
 
@@ -222,11 +228,6 @@ namespace RENNOTIA.Menu
             // crossings.
             previousPadState = nodState;
 
-            // Covers the item list shrinking or being replaced, including by a Click handler,
-            // while the index pointed past its end.
-            if (selectedIndex >= items.Count)
-                selectedIndex = 0;
-
             base.Update(gameTime);
 
         }
@@ -316,6 +317,9 @@ namespace RENNOTIA.Menu
 
             for (int i = 0; i < items.Count; i++)
             {
+                // Hidden items take no space, as in DrawItems.
+                if (!items[i].Visible)
+                    continue;
                 if (horizontalLayout)
                 {
                     size.X += 40 + items[i].GetSize(selectedFont, itemSpacing, fontSize).X;

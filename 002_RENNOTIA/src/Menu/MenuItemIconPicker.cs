@@ -34,7 +34,7 @@ namespace RENNOTIA.Menu
                 if (icons[i] != null)
                     size.X += 60 + icons[i].Width;
                 else
-                    size.X += 60 + (fontSize * font.MeasureString("N/A").X);
+                    size.X += 60 + iconWidth;
             }
 
             return size;

@@ -504,6 +504,8 @@ namespace RENNOTIA.Squad
             {
                 CreateCircleFormation();
             }
+            // The power budget can stop a formation early, so the count is the members spawned.
+            numEnemies = enemies.Count;
         }    
     }
 }

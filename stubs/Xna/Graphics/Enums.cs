@@ -62,7 +62,7 @@ namespace Microsoft.Xna.Framework.Graphics
     /// <summary>How SetData may touch data in use.</summary>
     public enum SetDataOptions
     {
-        NoOverwrite,
+        Discard,
     }
 
     /// <summary>Blending of sprites.</summary>
