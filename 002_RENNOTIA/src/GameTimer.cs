@@ -58,7 +58,7 @@ namespace RENNOTIA
         }
 
         public void Update(GameTime gameTime) {
-            // Once current reaches length, updates stop until Start or Stop resets it.
+            // Once current reaches length, updates stop until Start restarts it.
             if (paused || !Running) {
                 return;
             }

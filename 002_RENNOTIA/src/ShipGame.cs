@@ -656,11 +656,11 @@ namespace RENNOTIA
             Components.Add(asteroidSet2);
 
             // this just adds random gigantic rocks
-            asteroidSet3 = new AsteroidRenderSet(this, "Asteroid03", maxExplosions, GraphicsDevice);
+            asteroidSet3 = new AsteroidRenderSet(this, "Asteroid03", 20, GraphicsDevice);
             asteroidSet3.FarAsteroids = 10;
             Components.Add(asteroidSet3);
 
-            asteroidSet4 = new AsteroidRenderSet(this, "Asteroid04", maxExplosions, GraphicsDevice);
+            asteroidSet4 = new AsteroidRenderSet(this, "Asteroid04", 20, GraphicsDevice);
             asteroidSet4.FarAsteroids = 10;
             Components.Add(asteroidSet4);
 
@@ -701,7 +701,7 @@ namespace RENNOTIA
             squads = new List<Squad.Squad>();
 
             // creates the levels
-            levels = new Level[numAsteroids];
+            levels = new Level[100];
             for (int i = 0; i < levels.Length; i++)
             {
                 // every 4th level is a boss level
@@ -764,7 +764,7 @@ namespace RENNOTIA
             }
 
             // the satellites
-            for (int i = 0; i < layMineStartIndex; i++)
+            for (int i = 0; i < 15; i++)
             {
                 // Satellite types cycle with i % 3: 0 fires in all directions, 1 never fires, and
                 // 2 fires a spread.
@@ -983,7 +983,7 @@ namespace RENNOTIA
             healthDropCounter = 8 + Random.Next() % 4;
             baseWeaponDropCounter = 4 + Random.Next() % 4;
             subWeaponDropCounter = 2 + Random.Next() % 4;
-            lifeDropCounter = numEnemies;
+            lifeDropCounter = 50;
 
             // update the high score for the display
             if (scoreData.scores.Length > 0)
@@ -1031,9 +1031,8 @@ namespace RENNOTIA
             lifeDropCounter--;
             if (lifeDropCounter <= 0)
             {
-                // The first drop comes after numEnemies calls, and later drops after 100 to 124
-                // calls.
-                lifeDropCounter = numAsteroids + Random.Next() % 25;
+                // The first drop comes after 50 calls, and later drops after 100 to 124 calls.
+                lifeDropCounter = 100 + Random.Next() % 25;
                 return true;
             }
             else return false;
@@ -1534,8 +1533,7 @@ namespace RENNOTIA
                         delayedExplosions[i].Position,
                         delayedExplosions[i].Color,
                         delayedExplosions[i].Size);
-                    Explosion e = delayedExplosions[i];
-                    if (e.Delay <= 0)
+                    if (delayedExplosions[i].Delay <= 0)
                     {
                         // play it
                         PlayExplosion(delayedExplosions[i].Position, 0, delayedExplosions[i].Color, delayedExplosions[i].Size);
@@ -1578,9 +1576,8 @@ namespace RENNOTIA
             }
             else if (playState == PlayState.Summary)
             {
-                GamePadButtons gamePadPress = padState.Buttons;
                 // look for a press to continue
-                if (gamePadPress.B == ButtonState.Pressed &&
+                if (padState.Buttons.B == ButtonState.Pressed &&
                     previousPadState.Buttons.B == ButtonState.Released && !levelStartBuffer.Running)
                 {
                     // clear the summary
@@ -1750,18 +1747,18 @@ namespace RENNOTIA
                                 {
                                     // Ramming an asteroid costs HP equal to its scale rounded up,
                                     // for example 3 for a scale of 2.1. The asteroid is then
-                                    // destroyed with clipDistance as damage, and GiveEnabled is
-                                    // cleared first.
+                                    // destroyed with 5000 damage, and GiveEnabled is cleared
+                                    // first.
                                     player.TakeDamage(gameTime, (int)Math.Ceiling(obj.Scale));
                                     obj.GiveEnabled = false;
-                                    obj.TakeDamage(gameTime, clipDistance);
+                                    obj.TakeDamage(gameTime, 5000);
                                 }
                                 // player rammed an enemy or a satellite
                                 else if (obj is Enemy || obj is Satellite)
                                 {
                                     player.TakeDamage(gameTime, 15);
                                     obj.GiveEnabled = false;
-                                    obj.TakeDamage(gameTime, clipDistance);
+                                    obj.TakeDamage(gameTime, 5000);
                                 }
                                 // player touched a mine
                                 else if (obj is Mine)
@@ -2234,7 +2231,7 @@ namespace RENNOTIA
 
                 // Only the first numMines entries are enabled. This keeps the laid mines, which
                 // start at layMineStartIndex, disabled until LayMine uses them, as long as
-                // numMines stays at most 15 before the +1.
+                // numMines stays at most 15 after the +1.
                 if (i < numMines)
                     mines[i].Enabled = true;
                 else
@@ -2381,7 +2378,7 @@ namespace RENNOTIA
             enemySettings[0] = new EnemySettings(2, "Ship02", 4, 400, 1, 10, 100, 30, .1f, true, true);
             enemySettings[1] = new EnemySettings(3, "Ship03", 1, 150, .25f, 10, 100, 5, .05f, true, true);
             enemySettings[2] = new EnemySettings(4, "Ship04", 2, 250, .5f, 10, 100, 10, .07f, true, true);
-            enemySettings[3] = new EnemySettings(6, "Ship06", 2, 250, .5f, 10, 100, maxExplosions, .07f, true, true);
+            enemySettings[3] = new EnemySettings(6, "Ship06", 2, 250, .5f, 10, 100, 20, .07f, true, true);
             enemySettings[4] = new EnemySettings(5, "Ship05", 10, 250, 1, 50, 100, 5000, .05f, true, true);
             enemySettings[5] = new EnemySettings(7, "Ship07", 10, 250, 3, 25, 100, 1000, .05f, true, true);
         }
@@ -2892,7 +2889,7 @@ namespace RENNOTIA
         /// <param name="blendMode"></param>
         public void SetBlendMode(BlendModes blendMode)
         {
-            // Alpha is checked by itself. The else chain below starts at Additive.
+            // Default is checked by itself. The else chain below starts at Additive.
             if (blendMode == BlendModes.Default)
             {
                 GraphicsDevice.RenderState.SourceBlend = Blend.SourceAlpha;
