@@ -186,9 +186,7 @@ namespace ObtaZo
       float cop = -plane.DotNormal(ray.Position);
       rayPointToPlaneDist = cop - plane.D;
       float cos = Vector3.Dot(plane.Normal, ray.Direction);
-      float ips = rayPointToPlaneDist / cos;
-
-      return ips;
+      return rayPointToPlaneDist / cos;
     }
     private bool PointInsideTriangle(Vector3 p0, Vector3 p1, Vector3 p2, Vector3 point)
     {

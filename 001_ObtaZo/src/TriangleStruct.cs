@@ -160,8 +160,7 @@ namespace ObtaZo
       min1 = span0.X;
       max1 = span0.Y;
 
-      bool ret = SpanOverlap(min0, max0, min1, max1);
-      return ret;
+      return SpanOverlap(min0, max0, min1, max1);
 
     }
     private bool SpanOverlap(float min0, float max0, float min1,
