@@ -80,7 +80,7 @@ namespace RENNOTIA
 
             int hp = 500;
             // Boss HP rises by 200 every twelve levels: index 11 gives 500, index 23 gives 700.
-            hp += 200 * (int)Math.Floor((float)(ShipGame.Level.Index / 12.0f));
+            hp += 200 * (int)Math.Floor(ShipGame.Level.Index / 12.0f);
 
             bosses = new Boss[3];
             bosses[0] = new Boss(ShipGame);
@@ -135,7 +135,7 @@ namespace RENNOTIA
 
             int hp = 1000;
             // Mine layers start at 1000 HP and gain 500 every twelve levels.
-            hp += 500 * (int)Math.Floor((float)(ShipGame.Level.Index / 12.0f));
+            hp += 500 * (int)Math.Floor(ShipGame.Level.Index / 12.0f);
 
             bosses = new Boss[2];
             bosses[0] = new MineLayerBoss(ShipGame);
@@ -183,10 +183,7 @@ namespace RENNOTIA
             bossSquad.SpawnEmpty(2000.0f, this);
             bossSquad.UpdateEnemyDirection = false;
 
-            // Only spawnPosition is used; side is computed and never read.
             Vector3 spawnPosition = new Vector3(0, 0, ShipGame.Player.Position.Z - 700);
-            Vector3 side = ShipGame.Player.Position;
-            side.Z -= 700;
 
             bossSquad.AddEnemy(boss, Vector3.Zero, spawnPosition);
             // Static is set after AddEnemy, in case AddEnemy changes the state.
@@ -208,8 +205,6 @@ namespace RENNOTIA
             bossSquad.UpdateEnemyDirection = false;
 
             Vector3 spawnPosition = new Vector3(0, 0, ShipGame.Player.Position.Z - 700);
-            Vector3 side = ShipGame.Player.Position;
-            side.Z -= 700;
 
             bossSquad.AddEnemy(boss, Vector3.Zero, spawnPosition);
             boss.State = EnemyState.Static;

@@ -10,7 +10,7 @@ using RENNOTIA;
 namespace RENNOTIA {
     public class InterpolationAnimation {
         /// <summary>
-        /// The timer for the animation. Clamped from 0 to 1.
+        /// The timer for the animation. It runs from 0 to 1 and is not clamped.
         /// </summary>
         float timer = 1f;
         public Vector3 Target {
@@ -414,7 +414,7 @@ namespace RENNOTIA {
         protected Model model;
 
         /// <summary>
-        /// The serializable spehere of the object that isn't scaled.
+        /// The model-space bounding sphere of the object that isn't scaled.
         /// </summary>
         protected BoundingSphere modelSpaceBoundingSphere;
         /// <summary>
@@ -543,8 +543,7 @@ namespace RENNOTIA {
                         // -50..49.
                         destination.X += -50 + ShipGame.Random.Next() % 100;
                         destination.Y += -50 + ShipGame.Random.Next() % 100;
-                        Vector3 v = destination - position;
-                        direction = v;
+                        direction = destination - position;
                         direction.Z = -0.1f;
                         direction.Normalize();
 
@@ -557,14 +556,14 @@ namespace RENNOTIA {
                     // rotate the ship to face the player
 
                     Vector3 delta = playerPos - position;
-                    Vector3 v2 = Vector3.Zero;
-                    v2.Y = MathHelper.ToDegrees((float)Math.Atan2(delta.X, delta.Z));
+                    Vector3 targetRotation = Vector3.Zero;
+                    targetRotation.Y = MathHelper.ToDegrees((float)Math.Atan2(delta.X, delta.Z));
                     // Pitch is tilted 10 degrees down from the exact line to the player.
-                    v2.X = MathHelper.ToDegrees((float)Math.Atan2(delta.Y, delta.Z)) - 10;
+                    targetRotation.X = MathHelper.ToDegrees((float)Math.Atan2(delta.Y, delta.Z)) - 10;
                     // Restarts the rotation animation from the current angle whenever the target
                     // moves, so turning eases toward the player every frame instead of snapping.
-                    if(v2 != rotation) {
-                        rotationAnimation.Play(rotation, v2, 1f);
+                    if(targetRotation != rotation) {
+                        rotationAnimation.Play(rotation, targetRotation, 1f);
                     }
 
                     if (State == EnemyState.Kamikaze) {
@@ -573,12 +572,12 @@ namespace RENNOTIA {
                 } else {
                     // In states not tracking the player, the ship yaws toward its own movement
                     // direction with no pitch. A zero direction would normalize to NaN.
-                    Vector3 v = Vector3.Zero;
+                    Vector3 targetRotation = Vector3.Zero;
                     Vector3 dir = direction;
                     dir.Normalize();
-                    v.Y = MathHelper.ToDegrees((float)Math.Atan2(dir.X, dir.Z));
-                    if(v != rotation) {
-                        rotationAnimation.Play(rotation, v, 1f);
+                    targetRotation.Y = MathHelper.ToDegrees((float)Math.Atan2(dir.X, dir.Z));
+                    if(targetRotation != rotation) {
+                        rotationAnimation.Play(rotation, targetRotation, 1f);
                     }
                 }
                 if(rotationAnimation.Running) {
@@ -747,7 +746,7 @@ namespace RENNOTIA {
                             float dist = (destination - pos).Length();
                             if (dist < 100) {
                                 // After an aimed shot, the cooldown is four times the fire rate.
-                                laserTimer = (float)(fireRate*4.0f);
+                                laserTimer = fireRate*4.0f;
 
                                 float xRot = MathHelper.ToDegrees((float)Math.Atan2(intercept.X, intercept.Z));
                                 float yRot = MathHelper.ToDegrees((float)Math.Atan2(intercept.Y, intercept.Z));
@@ -787,13 +786,7 @@ namespace RENNOTIA {
         public void UpdateOld(GameTime gameTime) {
             // Moves straight along -Z at ForwardSpeed per second and respawns once past the
             // camera, not using squad states.
-            float yOffset = -Speed;
-
-            float x = 0;
-            float y = 0;
-            float z = (float)gameTime.ElapsedGameTime.TotalSeconds * yOffset;
-
-            direction = new Vector3(x, y, z);
+            direction = new Vector3(0, 0, (float)gameTime.ElapsedGameTime.TotalSeconds * -Speed);
             position += direction;
 
             // fire your weapon

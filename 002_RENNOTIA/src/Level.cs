@@ -186,7 +186,7 @@ namespace RENNOTIA
             waveBuffer = false;
 
             // Wave count grows with the index: index 0 gives 2, index 14 gives 2+1+2=5, index 20
-            // gives 4. Always at least 2, so waves[0] below exists.
+            // gives 6. Always at least 2, so waves[0] below exists.
             int count = 2 + (int)Math.Floor((((float)index) / 10.0f)) + (index % 3);
 
             // Max power is 10 plus one per three levels plus a random 0..2; index 9 gives 13 to

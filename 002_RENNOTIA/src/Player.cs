@@ -895,13 +895,13 @@ namespace RENNOTIA
                 }
                 // Evaluated even on the frame the sequence ends; dead and the later Draw checks
                 // decide whether the ship is shown.
-                opacity = ShipGame.Effects.RedFlash.Evaluate((float)deathTimer.Current);
+                opacity = ShipGame.Effects.RedFlash.Evaluate(deathTimer.Current);
             }
 
             if (respawnTimer.Running)
             {
                 respawnTimer.Update(gameTime);
-                // When the timer ends, health is set to full outright, since the ramp above may
+                // When the timer ends, health is set to full outright, since the ramp below may
                 // stop short of maxHP on the last frame.
                 if (!respawnTimer.Running)
                 {
@@ -920,7 +920,7 @@ namespace RENNOTIA
                             engineEmitters[i].Enabled = true;
                         }
                     }
-                    opacity = ShipGame.Effects.RedFlash.Evaluate((float)respawnTimer.Current);
+                    opacity = ShipGame.Effects.RedFlash.Evaluate(respawnTimer.Current);
                     // Health refills linearly over the second half of the 2000 ms respawn.
                     // Example: Current 1500 with maxHP 50 gives 50 * 500 / 1000 = 25.
                     hp = (int)(maxHP * (respawnTimer.Current - 1000) / 1000);
@@ -943,7 +943,7 @@ namespace RENNOTIA
                 invensibilityTimer.Update(gameTime);
                 if (invensibilityTimer.Running)
                 {
-                    opacity = ShipGame.Effects.RedFlash.Evaluate((float)invensibilityTimer.Current);
+                    opacity = ShipGame.Effects.RedFlash.Evaluate(invensibilityTimer.Current);
 
                 }
                 else
@@ -969,7 +969,7 @@ namespace RENNOTIA
                 }
 
                 flashTimer += (float)gameTime.ElapsedGameTime.TotalMilliseconds;
-                colorizeAmt = ShipGame.Effects.RedFlash.Evaluate((float)(flashTimer));
+                colorizeAmt = ShipGame.Effects.RedFlash.Evaluate(flashTimer);
                 //Erratic ship jolting
                 positionOffset.X = -0.1f + (float)ShipGame.Random.NextDouble() * 0.5f;
                 positionOffset.Y = -0.1f + (float)ShipGame.Random.NextDouble() * 0.5f;
@@ -989,7 +989,7 @@ namespace RENNOTIA
                 if (healing)
                 {
                     flashTimer += (float)gameTime.ElapsedGameTime.TotalMilliseconds;
-                    colorizeAmt = ShipGame.Effects.RedFlash.Evaluate((float)(flashTimer));
+                    colorizeAmt = ShipGame.Effects.RedFlash.Evaluate(flashTimer);
 
                     if (this.flashTimer > 1000)
                     {
@@ -999,7 +999,7 @@ namespace RENNOTIA
                 else if (weaponUpgrading)
                 {
                     flashTimer += (float)gameTime.ElapsedGameTime.TotalMilliseconds;
-                    colorizeAmt = ShipGame.Effects.RedFlash.Evaluate((float)(flashTimer));
+                    colorizeAmt = ShipGame.Effects.RedFlash.Evaluate(flashTimer);
 
                     if (this.flashTimer > 2000)
                     {
@@ -1106,7 +1106,7 @@ namespace RENNOTIA
                     desiredAimDirection.Y *= 2;
                 }
 
-                // With no input the aim eases back over 1 s instead of 0.3 s.
+                // With no input the aim eases back at speed 1 instead of 0.3.
                 if (leftThumbstick.X == 0 && leftThumbstick.Y == 0)
                 {
                     animationLength = 1f;//direction witing is off while standing still but still a direction so move slowly
@@ -1139,9 +1139,9 @@ namespace RENNOTIA
             if (leftThumbstick.Y == 0)
             {
                 if (xRotation > 0)
-                    xRotation = (float)Math.Max(0, xRotation - 2);
+                    xRotation = Math.Max(0, xRotation - 2);
                 else if (xRotation < 0)
-                    xRotation = (float)Math.Min(0, xRotation + 2);
+                    xRotation = Math.Min(0, xRotation + 2);
             }
 
             if (padState.IsButtonDown(Buttons.RightTrigger))

@@ -113,9 +113,7 @@ namespace RENNOTIA
             {
                 // Squads are requested by one-based position in the wave. The first batch spawns
                 // at 2000, which is formationDistance plus 1000.
-                RENNOTIA.Squad.Squad squad = level.ShipGame.GetSquad(i + 1);
-
-                squads[i] = squad;
+                squads[i] = level.ShipGame.GetSquad(i + 1);
                 squads[i].Spawn(1000 + formationDistance, level);
                 squads[i].Enabled = true;
                 nextSquad++;
@@ -153,9 +151,7 @@ namespace RENNOTIA
                 // one active squad the next one spawns at 2500.
                 for (int i = nextSquad; i < squads.Length && activeSquads < maxActiveSquads; activeSquads++, i++)
                 {
-                    RENNOTIA.Squad.Squad squad = level.ShipGame.GetSquad(i + 1);
-
-                    squads[i] = squad;
+                    squads[i] = level.ShipGame.GetSquad(i + 1);
                     squads[i].Spawn(formationDistance / 2 + (formationDistance * (activeSquads + 1)), level);
                     squads[i].Enabled = true;
                     nextSquad++;

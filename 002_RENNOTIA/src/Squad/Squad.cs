@@ -264,21 +264,21 @@ namespace RENNOTIA.Squad
         {
             // Static, line and wave movement add the shared drift; the wave types bend it with a
             // sine of amplitude 30, one cycle per 180 units of travel.
-            Vector3 o = enemy.SquadOffset + position;
+            Vector3 enemyPosition = enemy.SquadOffset + position;
             if (movementType == MovementType.Static ||
                 movementType == MovementType.Vertical ||
                 movementType == MovementType.Horizontal ||
                 movementType == MovementType.HorizontalWave ||
                 movementType == MovementType.VerticalWave)
             {
-                o += positionOffset;
+                enemyPosition += positionOffset;
                 if (movementType == MovementType.HorizontalWave)
                 {
-                    o.Y += 30 * (float)Math.Sin ( MathHelper.ToRadians ( o.X * 2 ) );
+                    enemyPosition.Y += 30 * (float)Math.Sin ( MathHelper.ToRadians ( enemyPosition.X * 2 ) );
                 }
                 if (movementType == MovementType.VerticalWave)
                 {
-                    o.X += 30 * (float)Math.Sin(MathHelper.ToRadians(o.Y * 2));
+                    enemyPosition.X += 30 * (float)Math.Sin(MathHelper.ToRadians(enemyPosition.Y * 2));
                 }
             }
             if ( movementType == MovementType.Clockwise )
@@ -287,14 +287,13 @@ namespace RENNOTIA.Squad
                 zOffset.Z = 0;
                 // Clockwise ignores the member's own depth and rotates its offset about the squad
                 // centre by zRotation.
-                o = Vector3.Transform(zOffset, Matrix.CreateRotationZ(MathHelper.ToRadians(zRotation))) + (position + positionOffset);
-                o = new Vector3(o.X, o.Y, o.Z);
+                enemyPosition = Vector3.Transform(zOffset, Matrix.CreateRotationZ(MathHelper.ToRadians(zRotation))) + (position + positionOffset);
 
             }
             // All members share the squad's depth regardless of movement type.
-            o.Z = startPosition.Z;
+            enemyPosition.Z = startPosition.Z;
 
-            enemy.Position = o;
+            enemy.Position = enemyPosition;
         }
 
         /// <summary>
@@ -405,10 +404,10 @@ namespace RENNOTIA.Squad
             enemy.Squad = this;
             enemy.Position = startPosition;
             Vector3 formationPosition = position + squadOffset;
-            Vector3 d = formationPosition - startPosition;
-            d.Normalize();
-            d *= formationSpeed;
-            enemy.Direction = d;
+            Vector3 flyInDirection = formationPosition - startPosition;
+            flyInDirection.Normalize();
+            flyInDirection *= formationSpeed;
+            enemy.Direction = flyInDirection;
         }
 
         private void CreateEnemy(Vector3 enemyOffset)
@@ -431,10 +430,10 @@ namespace RENNOTIA.Squad
 
             // Set Up
             enemy.SquadOffset = enemyOffset;
-            Vector3 d =  formationPosition - spawnPosition;
-            d.Normalize();
-            d *= formationSpeed;
-            enemy.Direction = d;
+            Vector3 flyInDirection =  formationPosition - spawnPosition;
+            flyInDirection.Normalize();
+            flyInDirection *= formationSpeed;
+            enemy.Direction = flyInDirection;
             enemies.Add(enemy);
 
             // Power
@@ -486,7 +485,7 @@ namespace RENNOTIA.Squad
             position = startPosition;
             enemies.Clear();
             totalPower = 0;
-            // Between 3 and MaxSquadMembers-2 members; MaxSquadMembers must exceed 3 or the modulo
+            // Between 3 and MaxSquadMembers-1 members; MaxSquadMembers must exceed 3 or the modulo
             // fails or goes negative.
             numEnemies = 3 + ShipGame.Random.Next() % (level.MaxSquadMembers - 3);
             // The modulo counts match the enum sizes: 6 movement types, 3 formation types.
