@@ -219,13 +219,13 @@ namespace RENNOTIA
             if (ShipGame.Level.Index == ShipGame.FinalLevel)
             {
                 // put the asteroids behind the boss
-                Vector3 p = position;
+                Vector3 offsetFromBoss = position;
                 // Pushes the spawn point out from the boss center by the boss radius, along the
                 // spawn's own direction, so it starts outside the boss sphere.
-                p.Normalize();
-                p *= ((BossLevel1)ShipGame.Level).Bosses[0].BoundingSphere.Radius;
+                offsetFromBoss.Normalize();
+                offsetFromBoss *= ((BossLevel1)ShipGame.Level).Bosses[0].BoundingSphere.Radius;
 
-                position += p;
+                position += offsetFromBoss;
                 position += ((BossLevel1)ShipGame.Level).Bosses[0].BoundingSphere.Center;
             }
             else
@@ -432,9 +432,9 @@ namespace RENNOTIA
                 if (takingDamage)
                 {
                     // the asteroid is flashing
-                    foreach (ModelMesh mm in model.Meshes)
+                    foreach (ModelMesh mesh in model.Meshes)
                     {
-                        foreach (Effect currentEffect in mm.Effects)
+                        foreach (Effect currentEffect in mesh.Effects)
                         {
                             currentEffect.Parameters["xWorld"].SetValue(Transform);
                             currentEffect.Parameters["xView"].SetValue(ShipGame.ViewMatrix);
@@ -446,7 +446,7 @@ namespace RENNOTIA
                             currentEffect.Parameters["xColorizeAmt"].SetValue(colorizeAmt);
                         }
 
-                        mm.Draw();
+                        mesh.Draw();
                     }
                 }
             }

@@ -95,8 +95,7 @@ namespace RENNOTIA
 			for (int i = 0; i < asteroids.Length; i++)
 			{
 				//The specified number of asteroids are marked as "far".
-				bool far = (i >= FarAsteroidStartIndex && i < numAsteroids);
-				asteroids[i].Far = far;
+				asteroids[i].Far = (i >= FarAsteroidStartIndex && i < numAsteroids);
 
 				//Respawn
 				asteroids[i].Respawn();
@@ -164,7 +163,7 @@ namespace RENNOTIA
 			asteroid.Exploded = false;
 
 			//Spawn some new asteroids.
-			int asteroidsSpawned = 6;
+			int fragmentsLeft = 6;
 			// Fragments are one fifth of the parent's scale.
 			float scale = asteroid.Scale * 0.2f;
 
@@ -195,16 +194,16 @@ namespace RENNOTIA
 					// Spreads fragments by 60 degrees per fragment spawned, so the six point six
 					// ways around Z whichever slots they take.
 					asteroids[i].Direction = Vector3.Transform(direction,
-						Matrix.CreateRotationZ(MathHelper.ToRadians(asteroidsSpawned * 60)));
+						Matrix.CreateRotationZ(MathHelper.ToRadians(fragmentsLeft * 60)));
 					asteroids[i].Position = asteroid.BoundingSphere.Center + asteroids[i].Direction;
 					asteroids[i].AutoRespawn = false;
 
 					//That's another asteroid...
-					asteroidsSpawned--;
+					fragmentsLeft--;
                 }
 
 				//We only need 6 asteroids.
-				if (asteroidsSpawned == 0)
+				if (fragmentsLeft == 0)
                     break;
             }
 			

@@ -73,10 +73,10 @@ namespace RENNOTIA {
 
         protected void LayMine() {
             // The mine appears 25 units above the boss and 50 units ahead of it along -Z.
-            Vector3 left = position;
-            left.Y += 25;
-            left.Z -= 50;
-            ShipGame.LayMine(left);
+            Vector3 minePosition = position;
+            minePosition.Y += 25;
+            minePosition.Z -= 50;
+            ShipGame.LayMine(minePosition);
         }
 
         protected void FireRockets() {
@@ -101,7 +101,7 @@ namespace RENNOTIA {
                     if (dist < 100) {
                         // Rocket cooldown is eight times the fire rate. It shares laserTimer with
                         // the normal lasers, so firing rockets also delays them.
-                        laserTimer = (float)(fireRate*8.0f);
+                        laserTimer = fireRate*8.0f;
                         float xRot = MathHelper.ToDegrees((float)Math.Atan2(intercept.X, intercept.Z));
                         float yRot = MathHelper.ToDegrees((float)Math.Atan2(intercept.Y, intercept.Z));
 

@@ -164,9 +164,9 @@ namespace RENNOTIA
 
                     Vector3 rocketPosition = position + (rocketDirection * 1000 * (i/60));
 
-                    float bestDistance = (playerPosition - rocketPosition).Length();
+                    float missDistance = (playerPosition - rocketPosition).Length();
 
-                    if (bestDistance < 20)
+                    if (missDistance < 20)
                     {
                         return rocketDirection;
                     }
@@ -182,12 +182,12 @@ namespace RENNOTIA
             Vector3 aimDirection = GetAimDirection(rocketPosition);
 
             // Yaw and pitch from the aim direction, in degrees, used only to orient the model.
-            float x = MathHelper.ToDegrees((float)Math.Atan2(aimDirection.X, aimDirection.Z));
-            float y = MathHelper.ToDegrees((float)Math.Atan2(aimDirection.Y, aimDirection.Z));
+            float yaw = MathHelper.ToDegrees((float)Math.Atan2(aimDirection.X, aimDirection.Z));
+            float pitch = MathHelper.ToDegrees((float)Math.Atan2(aimDirection.Y, aimDirection.Z));
 
             Quaternion rocketRotation =
-                    Quaternion.CreateFromAxisAngle(Vector3.Up, MathHelper.ToRadians(x)) *
-                    Quaternion.CreateFromAxisAngle(Vector3.Right, MathHelper.ToRadians(180 - y));
+                    Quaternion.CreateFromAxisAngle(Vector3.Up, MathHelper.ToRadians(yaw)) *
+                    Quaternion.CreateFromAxisAngle(Vector3.Right, MathHelper.ToRadians(180 - pitch));
 
             ShipGame.EnemyRockets.Add(rocketPosition, Color.White, aimDirection, new Vector3(3f), 3000.0f, rocketRotation, 1.0f, false);
         }
@@ -196,12 +196,12 @@ namespace RENNOTIA
         {
             Vector3 aimDirection = GetAimDirection(laserPosition);
 
-            float x = MathHelper.ToDegrees((float)Math.Atan2(aimDirection.X, aimDirection.Z));
-            float y = MathHelper.ToDegrees((float)Math.Atan2(aimDirection.Y, aimDirection.Z));
+            float yaw = MathHelper.ToDegrees((float)Math.Atan2(aimDirection.X, aimDirection.Z));
+            float pitch = MathHelper.ToDegrees((float)Math.Atan2(aimDirection.Y, aimDirection.Z));
 
             Quaternion laserRotation =
-                    Quaternion.CreateFromAxisAngle(Vector3.Up, MathHelper.ToRadians(x)) *
-                    Quaternion.CreateFromAxisAngle(Vector3.Right, MathHelper.ToRadians(-y));
+                    Quaternion.CreateFromAxisAngle(Vector3.Up, MathHelper.ToRadians(yaw)) *
+                    Quaternion.CreateFromAxisAngle(Vector3.Right, MathHelper.ToRadians(-pitch));
 
             ShipGame.EnemyLasers.Add(laserPosition, Color.White, aimDirection, new Vector3(3f), 3000.0f, laserRotation, 1.0f, false);
         }

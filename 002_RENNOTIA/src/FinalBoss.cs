@@ -300,7 +300,6 @@ namespace RENNOTIA
 
         /// <summary>
         /// The transform of the named bone, or the model's origin when the model has no such bone
-        /// (the content placeholder)
         /// </summary>
         private Matrix BonePosition(string name)
         {
@@ -323,13 +322,13 @@ namespace RENNOTIA
         public override void Initialize()
         {
             Settings = new EnemySettings(5, "FinalBossTriad",
-                10, // HP
-                250f, // detection distance
-                1.0f, // movement speed
-                30f, // projectile recharge preiod
-                100.0f, // projectile speed
-                3000, // projectile life
-                0.05f, // projectile gravity
+                10, // power ranking
+                250f, // fire rate
+                1.0f, // damage multiplier
+                30f, // scale
+                100.0f, // forward speed
+                3000, // max HP
+                0.05f, // terminator chance
                 true, true);
 
             this.Direction = new Vector3(0.3f, 0f, 0f);
@@ -690,11 +689,8 @@ namespace RENNOTIA
                             // when a frame overshoots.
                             rocketTimers[i] += 3000f;
 
-                            Vector3 pos = Vector3.Zero;
-                            pos = Vector3.Transform(Vector3.Zero, rocketTransforms[i] * currentTransform);
-
                             ShipGame.EnemyRockets.PlaySound();
-                            FireRocketAim(pos);
+                            FireRocketAim(Vector3.Transform(Vector3.Zero, rocketTransforms[i] * currentTransform));
                         }
                     }
                 }
@@ -711,11 +707,11 @@ namespace RENNOTIA
             // This searches flight times from 480 frames down to 10. It looks for a frame where a
             // shot at 1000 units per second, 60 frames per second, lands within 20 units of where
             // the player will be. If none fits, it falls back to firing straight along +Z.
-            float ttd = 60f * 8f;
+            float maxFlightFrames = 60f * 8f;
 
-            for (float direction = (float)Math.Ceiling(ttd); direction >= 10f; direction--)
+            for (float flightFrames = (float)Math.Ceiling(maxFlightFrames); flightFrames >= 10f; flightFrames--)
             {
-                Vector3 playerFuturePosition = ShipGame.Player.BoundingSphere.Center + ShipGame.Player.Direction * (direction - 1);
+                Vector3 playerFuturePosition = ShipGame.Player.BoundingSphere.Center + ShipGame.Player.Direction * (flightFrames - 1);
                 // Only points in front of the boss along +Z count, which keeps the aim direction's
                 // Z positive for the atan2 angles that use it.
                 if (playerFuturePosition.Z > position.Z)
@@ -724,10 +720,10 @@ namespace RENNOTIA
                     float aimDirectionDistance = aimDirection.Length();
                     aimDirection = aimDirection / aimDirectionDistance;
 
-                    Vector3 futureFiredPosition = position + aimDirection * 1000f * (direction / 60f);
-                    float length = (playerFuturePosition - futureFiredPosition).Length();
+                    Vector3 futureFiredPosition = position + aimDirection * 1000f * (flightFrames / 60f);
+                    float missDistance = (playerFuturePosition - futureFiredPosition).Length();
 
-                    if (length < 20f) // fudge factor for boss firing
+                    if (missDistance < 20f) // fudge factor for boss firing
                     {
                         return aimDirection;
                     }

@@ -24,8 +24,8 @@ namespace RENNOTIA
         #region Properties
 
         /// <summary>
-        /// Virtual so subclasses can widen the meaning of death. Satellite also counts a disabled
-        /// component as dead.
+        /// Virtual so subclasses can widen the meaning of death. Mine also counts a disabled component
+        /// as dead.
         /// </summary>
         public virtual bool Dead
         {

@@ -200,7 +200,7 @@ namespace RENNOTIA
             scale = 10;
             HP = 50;
             // X and Y fall within roughly a quarter field either side of centre; Z is 2000 to 3999
-            // units ahead. With FieldWidth 800, X ranges about -200 to +199.
+            // units ahead. With FieldWidth 1600, X ranges about -400 to +399.
             position = new Vector3(-ShipGame.FieldWidth / 4 + (ShipGame.Random.Next() % ShipGame.FieldWidth / 2), -ShipGame.FieldHeight / 4 + (ShipGame.Random.Next() % ShipGame.FieldHeight / 2), -(2000 + (ShipGame.Random.Next() % 2000)));
             position += ShipGame.Player.Position;
             direction = Vector3.Zero;
@@ -211,10 +211,10 @@ namespace RENNOTIA
             xRotation = ShipGame.Random.Next() % 360;
             yRotation = ShipGame.Random.Next() % 360;
             zRotation = ShipGame.Random.Next() % 360;
-            float maxAngle = 0.5f;
-            xRotationVelocity = (float)ShipGame.Random.NextDouble() * maxAngle;
-            yRotationVelocity = (float)ShipGame.Random.NextDouble() * maxAngle;
-            zRotationVelocity = (float)ShipGame.Random.NextDouble() * maxAngle;
+            float maxRotationSpeed = 0.5f;
+            xRotationVelocity = (float)ShipGame.Random.NextDouble() * maxRotationSpeed;
+            yRotationVelocity = (float)ShipGame.Random.NextDouble() * maxRotationSpeed;
+            zRotationVelocity = (float)ShipGame.Random.NextDouble() * maxRotationSpeed;
 
             takingDamage = false;
             damageTime = 0;
@@ -265,7 +265,8 @@ namespace RENNOTIA
             // the state by one update.
             UpdateCurrentTransform();
 
-            // Mines close toward the camera at 60% of the player's speed, recomputed every frame.
+            // Mines drift along -Z, the way the player flies, at 60% of the player's speed, recomputed
+            // every frame.
             direction.Z = -ShipGame.Player.Speed * 0.6f;
 
             // rotate the mine

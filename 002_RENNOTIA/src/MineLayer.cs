@@ -150,12 +150,12 @@ namespace RENNOTIA
             {
                 Vector3 leftMuzzle = new Vector3(-10, 10, 20) + position;
                 Vector3 rightMuzzle = new Vector3(10, 10, 20) + position;
-                // Searches flight times of m frames, from 480 down to 2, for the first point where
-                // a rocket at 1000 units per second (m/60 seconds) would land within 100 units of
+                // Searches flight times, from 480 frames down to 2, for the first point where a rocket
+                // at 1000 units per second (flightFrames/60 seconds) would land within 100 units of
                 // the player's predicted position.
-                for (float m = 480; m >= 2; m -= 1)
+                for (float flightFrames = 480; flightFrames >= 2; flightFrames -= 1)
                 {
-                    Vector3 predict = this.ShipGame.Player.Position + this.ShipGame.Player.Direction * (m - 1);
+                    Vector3 predict = this.ShipGame.Player.Position + this.ShipGame.Player.Direction * (flightFrames - 1);
                     // Only predicted points with a greater Z than the muzzle are considered.
                     if (predict.Z > leftMuzzle.Z)
                     {
@@ -163,7 +163,7 @@ namespace RENNOTIA
                         float dist = dir.Length();
                         dir /= dist;
                         float rocketSpeed = 1000;
-                        Vector3 newPos = leftMuzzle + dir * rocketSpeed * (m / 60);
+                        Vector3 newPos = leftMuzzle + dir * rocketSpeed * (flightFrames / 60);
                         float predictDist = (predict - newPos).Length();
                         if (predictDist < 100)
                         {
@@ -173,10 +173,10 @@ namespace RENNOTIA
                             laserTimer = fireRate * 8;
                             float yRot = MathHelper.ToDegrees((float)Math.Atan2(dir.X, dir.Z));
                             float xRot = MathHelper.ToDegrees((float)Math.Atan2(dir.Y, dir.Z));
-                            Quaternion q = Quaternion.CreateFromAxisAngle(Vector3.Up, MathHelper.ToRadians(180 + yRot)) *
+                            Quaternion rocketRotation = Quaternion.CreateFromAxisAngle(Vector3.Up, MathHelper.ToRadians(180 + yRot)) *
                                 Quaternion.CreateFromAxisAngle(Vector3.Right, MathHelper.ToRadians(180 - xRot));
-                            this.ShipGame.EnemyRockets.Add(leftMuzzle, Color.White, dir, new Vector3(15), 3000, q, Settings.DamageMultiplier, false);
-                            this.ShipGame.EnemyRockets.Add(rightMuzzle, Color.White, dir, new Vector3(15), 3000, q, Settings.DamageMultiplier, false);
+                            this.ShipGame.EnemyRockets.Add(leftMuzzle, Color.White, dir, new Vector3(15), 3000, rocketRotation, Settings.DamageMultiplier, false);
+                            this.ShipGame.EnemyRockets.Add(rightMuzzle, Color.White, dir, new Vector3(15), 3000, rocketRotation, Settings.DamageMultiplier, false);
                             this.ShipGame.EnemyRockets.PlaySound();
                             break;
                         }

@@ -259,7 +259,7 @@ namespace RENNOTIA
             this.Respawn();
             // Overrides the Z set by Respawn. The first spawn is absolute, not player-relative:
             // Random.Next() is non-negative, so Z falls between -1000 and -2999.
-            this.position.Z = -1000 - ((int)ShipGame.Random.Next() % 2000);
+            this.position.Z = -1000 - (ShipGame.Random.Next() % 2000);
             base.Initialize();
 
 
@@ -280,9 +280,9 @@ namespace RENNOTIA
 
             HP = 100;
 
-            // % and / bind left to right, so X = -W/4 + (rand % W)/2. With W = 800 that gives -200
-            // to 199. Z ranges from -2000 to -3999 before the player offset is added.
-            this.position = new Vector3((-ShipGame.FieldWidth / 4) + (int)ShipGame.Random.Next() % ShipGame.FieldWidth / 2, (-ShipGame.FieldHeight / 4) + (int)ShipGame.Random.Next() % ShipGame.FieldHeight / 2, -(2000 + (int)ShipGame.Random.Next() % 2000));
+            // % and / bind left to right, so X = -W/4 + (rand % W)/2. With W = 1600 that gives -400
+            // to 399. Z ranges from -2000 to -3999 before the player offset is added.
+            this.position = new Vector3((-ShipGame.FieldWidth / 4) + ShipGame.Random.Next() % ShipGame.FieldWidth / 2, (-ShipGame.FieldHeight / 4) + ShipGame.Random.Next() % ShipGame.FieldHeight / 2, -(2000 + ShipGame.Random.Next() % 2000));
             this.position += ShipGame.Player.Position;
 
             this.direction = Vector3.Zero;
@@ -298,11 +298,11 @@ namespace RENNOTIA
 
 
             // Caps the random X and Z spin rates at 0.5.
-            float f = 0.5f;
+            float maxRotationSpeed = 0.5f;
 
-            this.xRotationVelocity = ((float)ShipGame.Random.NextDouble()) * f;
+            this.xRotationVelocity = ((float)ShipGame.Random.NextDouble()) * maxRotationSpeed;
             this.yRotationVelocity = 0.5f ;
-            this.zRotationVelocity = ((float)ShipGame.Random.NextDouble()) * f;
+            this.zRotationVelocity = ((float)ShipGame.Random.NextDouble()) * maxRotationSpeed;
 
             takingDamage = false;
             damageTime = 0f;
@@ -333,12 +333,12 @@ namespace RENNOTIA
                 return;
 
             // Rotation rates are per 1/50 s. A yRotationVelocity of 0.5 gives 25 degrees/s.
-            float dif = (float)gameTime.ElapsedGameTime.TotalSeconds * 50;
+            float timeMult = (float)gameTime.ElapsedGameTime.TotalSeconds * 50;
 
             // The transform is built before the rotation advances, so collision and drawing use
             // last frame's angle.
             UpdateCurrentTransform();
-            yRotation += yRotationVelocity * dif;
+            yRotation += yRotationVelocity * timeMult;
 
             boundingSphere.Center = Vector3.Transform(modelBoundingSphere.Center, this.Transform);
             boundingSphere.Radius = modelBoundingSphere.Radius * scale;
@@ -392,7 +392,7 @@ namespace RENNOTIA
 
             // The base bullet velocity is rotated by the satellite's current orientation. Scale is
             // left out so speed stays 0.2.
-            Vector3 speed = Vector3.Backward * 0.2f;
+            Vector3 baseVelocity = Vector3.Backward * 0.2f;
 
             Matrix rotation = Matrix.CreateRotationX(MathHelper.ToRadians(xRotation)) * Matrix.CreateRotationY(MathHelper.ToRadians(yRotation)) * Matrix.CreateRotationZ(MathHelper.ToRadians(zRotation));
 
@@ -408,27 +408,27 @@ namespace RENNOTIA
 
                     Vector3 size = new Vector3(5);
 
-                    Vector3 speed2;
-                    float a = i * 90;
-                    float angle = a - 30;
+                    Vector3 bulletVelocity;
+                    float groupAngle = i * 90;
+                    float angle = groupAngle - 30;
 
-                    speed2 = Vector3.Transform(speed, Matrix.CreateRotationY(MathHelper.ToRadians(angle)) * rotation);
-                    ShipGame.BulletEmitter.Add(pos, Color.White, speed2, size, 20000, Quaternion.Identity, 1f, false);
-                    angle = a - 15;
-
-
-                    speed2 = Vector3.Transform(speed, Matrix.CreateRotationY(MathHelper.ToRadians(angle)) * rotation);
-                    ShipGame.BulletEmitter.Add(pos, Color.White, speed2, size, 20000, Quaternion.Identity, 1f, false);
-
-                    angle = a + 15;
+                    bulletVelocity = Vector3.Transform(baseVelocity, Matrix.CreateRotationY(MathHelper.ToRadians(angle)) * rotation);
+                    ShipGame.BulletEmitter.Add(pos, Color.White, bulletVelocity, size, 20000, Quaternion.Identity, 1f, false);
+                    angle = groupAngle - 15;
 
 
-                    speed2 = Vector3.Transform(speed, Matrix.CreateRotationY(MathHelper.ToRadians(angle)) * rotation);
-                    ShipGame.BulletEmitter.Add(pos, Color.White, speed2, size, 20000, Quaternion.Identity, 1f, false);
+                    bulletVelocity = Vector3.Transform(baseVelocity, Matrix.CreateRotationY(MathHelper.ToRadians(angle)) * rotation);
+                    ShipGame.BulletEmitter.Add(pos, Color.White, bulletVelocity, size, 20000, Quaternion.Identity, 1f, false);
 
-                    angle = a + 30;
-                    speed2 = Vector3.Transform(speed, Matrix.CreateRotationY(MathHelper.ToRadians(angle)) * rotation);
-                    ShipGame.BulletEmitter.Add(pos, Color.White, speed2, size, 20000, Quaternion.Identity, 1f, false);
+                    angle = groupAngle + 15;
+
+
+                    bulletVelocity = Vector3.Transform(baseVelocity, Matrix.CreateRotationY(MathHelper.ToRadians(angle)) * rotation);
+                    ShipGame.BulletEmitter.Add(pos, Color.White, bulletVelocity, size, 20000, Quaternion.Identity, 1f, false);
+
+                    angle = groupAngle + 30;
+                    bulletVelocity = Vector3.Transform(baseVelocity, Matrix.CreateRotationY(MathHelper.ToRadians(angle)) * rotation);
+                    ShipGame.BulletEmitter.Add(pos, Color.White, bulletVelocity, size, 20000, Quaternion.Identity, 1f, false);
                 }
             }
             else
@@ -441,18 +441,18 @@ namespace RENNOTIA
                     pos = Vector3.Transform(pos, this.Transform);
 
                     Vector3 size = new Vector3(10);
-                    Vector3 speed2;
-                    float a = i * 90;
-                    float angle = a - 30;
+                    Vector3 bulletVelocity;
+                    float groupAngle = i * 90;
+                    float angle = groupAngle - 30;
 
-                    speed2 = Vector3.Transform(speed, Matrix.CreateRotationY(MathHelper.ToRadians(angle)) * rotation);
-                    ShipGame.BulletEmitter.Add(pos, Color.White, speed2, size, 20000, Quaternion.Identity, 1f, false);
+                    bulletVelocity = Vector3.Transform(baseVelocity, Matrix.CreateRotationY(MathHelper.ToRadians(angle)) * rotation);
+                    ShipGame.BulletEmitter.Add(pos, Color.White, bulletVelocity, size, 20000, Quaternion.Identity, 1f, false);
 
-                    speed2 = Vector3.Transform(speed, Matrix.CreateRotationX(MathHelper.ToRadians(angle)) * rotation);
-                    ShipGame.BulletEmitter.Add(pos, Color.White, speed2, size, 20000, Quaternion.Identity, 1f, false);
+                    bulletVelocity = Vector3.Transform(baseVelocity, Matrix.CreateRotationX(MathHelper.ToRadians(angle)) * rotation);
+                    ShipGame.BulletEmitter.Add(pos, Color.White, bulletVelocity, size, 20000, Quaternion.Identity, 1f, false);
 
-                    speed2 = Vector3.Transform(speed, Matrix.CreateRotationZ(MathHelper.ToRadians(angle)) * rotation);
-                    ShipGame.BulletEmitter.Add(pos, Color.White, speed2, size, 20000, Quaternion.Identity, 1f, false);
+                    bulletVelocity = Vector3.Transform(baseVelocity, Matrix.CreateRotationZ(MathHelper.ToRadians(angle)) * rotation);
+                    ShipGame.BulletEmitter.Add(pos, Color.White, bulletVelocity, size, 20000, Quaternion.Identity, 1f, false);
                 }
             }
         }
@@ -473,7 +473,7 @@ namespace RENNOTIA
 
 
                     // Three blasts are stacked 8 units above and below the sphere centre. Each
-                    // gets a different third argument.
+                    // gets a different second argument, its delay.
                     this.ShipGame.PlayExplosion(Vector3.Transform(modelBoundingSphere.Center + new Vector3(0, -8f, 0), this.Transform), 150f);
                     this.ShipGame.PlayExplosion(Vector3.Transform(modelBoundingSphere.Center, this.Transform), 0f);
                     this.ShipGame.PlayExplosion(Vector3.Transform(modelBoundingSphere.Center + new Vector3(0, 8f, 0), this.Transform), 300f);
