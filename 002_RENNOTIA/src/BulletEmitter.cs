@@ -52,7 +52,7 @@ namespace RENNOTIA
 
     private Color color = Color.White;
 
-    private Matrix[] tempMatrices = new Matrix[50];
+    private Matrix[] tempMatrices = new Matrix[InstancingHelper.MaxShaderMatrices];
 
     private SoundEffect sound;
 
@@ -438,8 +438,8 @@ namespace RENNOTIA
                                            Matrix.CreateTranslation(bullet.Position));
 
             int addSmokeTrailIndex = smokeTrailAddIndicies[index];
-            int vertexPosition = index * trailLength + addSmokeTrailIndex;
-            smokeTrailVertices[vertexPosition].Position = transformedVector;
+            int trailVertexIndex = index * trailLength + addSmokeTrailIndex;
+            smokeTrailVertices[trailVertexIndex].Position = transformedVector;
             // Each bullet's trail is a ring of trailLength points, and the oldest point is
             // overwritten first.
             smokeTrailAddIndicies[index] = (addSmokeTrailIndex + 1) % trailLength;

@@ -117,7 +117,7 @@ namespace RENNOTIA
 		/// <summary> minimum expire age</summary>
 		float minExpireTime;	
 
-		/// <summary> current time in seconds</summary>
+		/// <summary> current time in milliseconds</summary>
 		float time;
 
 		Random randomGenerator = new Random();
@@ -181,7 +181,7 @@ namespace RENNOTIA
 		/// <summary>
 		/// Recreate dead particles that have expired.
 		/// </summary>
-		/// <param name="time">Current timing in float seconds</param>
+		/// <param name="time">Current timing in float milliseconds</param>
 		void RespawnParticles(float time)
 		{
 			if (!autoRespawnEnabled)
@@ -209,7 +209,7 @@ namespace RENNOTIA
 		/// <summary>
 		/// Create a new particle with randomized parameters.
 		/// </summary>
-		/// <param name="time">current timing in seconds</param>
+		/// <param name="time">current timing in milliseconds</param>
 		/// <returns>A ParticleVertex</returns>
 		ParticleVertex CreateParticle(float time, int index)
 		{

@@ -256,7 +256,7 @@ namespace RENNOTIA
 
                     this.device.DrawIndexedPrimitives(
                         PrimitiveType.TriangleList,
-                        0, 0, vertexCount, 0, indexCount / 3);
+                        0, 0, vertexCount, 0, primitiveCount);
 
                     pass.End();
                 }

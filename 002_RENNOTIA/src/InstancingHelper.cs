@@ -10,8 +10,7 @@ namespace RENNOTIA
     internal static class InstancingHelper
     {
         /// <summary>
-        /// Has to match the size of the matrix array declared in the shader; DrawShaderInstancing
-        /// and the emitter's temp buffers use the literal 50 rather than this constant.
+        /// Has to match the size of the matrix array declared in the shader.
         /// </summary>
         public const int MaxShaderMatrices = 50;
 
@@ -109,16 +108,16 @@ namespace RENNOTIA
             // shader constant. Our HLSL code defines this constant as
             // an array of 50 matrices, so we ust split the instances into
             // batches of no more than 50, then draw each batch in turn.
-            for (int i = 0; i < instanceTransforms.Length; i += 50)
+            for (int i = 0; i < instanceTransforms.Length; i += MaxShaderMatrices)
             {
                 // How many instances are there in this batch?
                 int batchSize = instanceTransforms.Length - i;
 
                 // Never send more than 50 instances in a single batch.
-                if (batchSize > 50)
+                if (batchSize > MaxShaderMatrices)
                 {
                     // Example: 120 instances give batches of 50, 50 and 20.
-                    batchSize = 50;
+                    batchSize = MaxShaderMatrices;
                 }
 
                 // Upload this batch of matrices to the effect parameters.

@@ -199,7 +199,7 @@ namespace RENNOTIA
         Color color = Color.White;
 
         // Temporary matrices used for instancing.
-        Matrix[] tempMatrices = new Matrix[50];
+        Matrix[] tempMatrices = new Matrix[InstancingHelper.MaxShaderMatrices];
 
         // Individual particles.
         Projectile[] lasers;
@@ -366,10 +366,10 @@ namespace RENNOTIA
 
             // 6 indices * 50 = 300 entries; the largest index is 49*4+3 = 199, well within 16
             // bits.
-            ushort[] replData = new ushort[indexCount * 50];
+            ushort[] replData = new ushort[indexCount * InstancingHelper.MaxShaderMatrices];
 
             int currIndex = 0;
-            for (int i = 0; i < 50; i++)
+            for (int i = 0; i < InstancingHelper.MaxShaderMatrices; i++)
             {
                 int vertexStart = i * vertexCount;
 
@@ -525,16 +525,16 @@ namespace RENNOTIA
             if (instanceTransforms == null) return;
             for (int i = 0; i < lasers.Length; i++)
             {
-                Projectile part = lasers[i];
+                Projectile laser = lasers[i];
 
-                if (part != null && !part.Dead)
+                if (laser != null && !laser.Dead)
                 {
-                    part.Update(gameTime);
+                    laser.Update(gameTime);
 
                     // Scale, then rotate, then translate, so the shot spins about its own origin
                     // before moving into place.
-                    instanceTransforms[i] = (Matrix.CreateScale(part.Scale)*
-                        Matrix.CreateFromQuaternion(part.Rotation))*Matrix.CreateTranslation(part.Position);
+                    instanceTransforms[i] = (Matrix.CreateScale(laser.Scale)*
+                        Matrix.CreateFromQuaternion(laser.Rotation))*Matrix.CreateTranslation(laser.Position);
 
                     instanceTransformsColor[i].matrix = instanceTransforms[i];
 
@@ -547,9 +547,9 @@ namespace RENNOTIA
                         corners[corner] = Vector3.Transform(corners[corner], instanceTransformsColor[i].matrix);
                     }
 
-                    part.BoundingBox = BoundingBox.CreateFromPoints(corners);
+                    laser.BoundingBox = BoundingBox.CreateFromPoints(corners);
 
-                    instanceTransformsColor[i].color = part.Color.ToVector4();
+                    instanceTransformsColor[i].color = laser.Color.ToVector4();
                 }
                 else
                 {

@@ -390,15 +390,15 @@ namespace RENNOTIA
 
             // Scales first, then turns about Y, then moves to the position. Reordering these would
             // place or size the unit quad wrongly.
-            Matrix rotation = 
+            Matrix transform = 
                 Matrix.CreateScale(size) *
                 Matrix.CreateRotationY(yAngle) *
                 Matrix.CreateTranslation(position);
 
-            topLeft = Vector3.Transform(topLeft, rotation);
-            topRight = Vector3.Transform(topRight, rotation);
-            bottomLeft = Vector3.Transform(bottomLeft, rotation);
-            bottomRight = Vector3.Transform(bottomRight, rotation);
+            topLeft = Vector3.Transform(topLeft, transform);
+            topRight = Vector3.Transform(topRight, transform);
+            bottomLeft = Vector3.Transform(bottomLeft, transform);
+            bottomRight = Vector3.Transform(bottomRight, transform);
 
             // Two triangles, top-left/top-right/bottom-left and
             // bottom-left/top-right/bottom-right, with texture coordinates running from (0,0) at

@@ -407,12 +407,9 @@ namespace RENNOTIA
           minExpireTime = Math.Min(minExpireTime, expireAges[index]);
         }
 
-        // The stride is a Vector3 position (12 bytes), three 4-byte fields (a packed color, a
-        // float and a second packed color) and a 12-byte direction, giving 40 bytes.
-        int setDataLength = VertexPosition.SizeInBytes + 4 + 4 + 4 + 12;
         // The whole array is re-uploaded, not just the changed slots, and Discard gives it a fresh
         // buffer, leaving the GPU's in-flight data alone during the write.
-        vertexBuffer.SetData<ParticleVertex>(0, vertices, 0, maxParticles, setDataLength, SetDataOptions.Discard);
+        vertexBuffer.SetData<ParticleVertex>(0, vertices, 0, maxParticles, ParticleVertex.SizeInBytes, SetDataOptions.Discard);
       }
     }
 
@@ -442,7 +439,7 @@ namespace RENNOTIA
 
       // These four random values are packed into a Color, so each one is quantized to 8 bits
       // before the shader sees it.
-      Vector4 timeValues = new Vector4(
+      Vector4 randomValues = new Vector4(
             (float)randomGenerator.NextDouble(),
             (float)randomGenerator.NextDouble(),
             (float)randomGenerator.NextDouble(),
@@ -451,11 +448,11 @@ namespace RENNOTIA
 
       // The birth time is the old expire age, not the current clock, so respawns stay on each
       // slot's own schedule even when several frames of lateness pile up.
-      float expireTime = expireAges[index];
+      float birthTime = expireAges[index];
       // The lifetime is baseMaxAge plus Y times maxAgeVariance. With the defaults and Y = 0.5,
-      // that is 1000 + 1500 = 2500 ms. The shader gets the same Y through timeValues, so it can
+      // that is 1000 + 1500 = 2500 ms. The shader gets the same Y through randomValues, so it can
       // work out the same age.
-      expireAges[index] += baseMaxAge + (timeValues.Y * maxAgeVariance);
+      expireAges[index] += baseMaxAge + (randomValues.Y * maxAgeVariance);
 
       /* create a final color, with variance, then convert it to a vector4 which our
        * vertex declaration will use to convert it to 4 floats. */
@@ -471,8 +468,8 @@ namespace RENNOTIA
       return new ParticleVertex(
           particlePositionOffset,
           new Color(finalColor),
-          expireTime,
-          new Color(timeValues),
+          birthTime,
+          new Color(randomValues),
           particleDirection
       );
     }
@@ -484,8 +481,8 @@ namespace RENNOTIA
     {
       /** Create and initialize our parallel arrays. */
       minExpireIndex = -1;
-      // Every age starts at 0, so the whole pool is created at time 0 and the first update past 0
-      // ms respawns every slot.
+      // Every age starts at 0 and CreateParticle moves it on by the particle's lifetime, so the
+      // slots respawn as their first lifetimes run out.
       minExpireTime = float.MaxValue;
       vertices = new ParticleVertex[maxParticles];
       expireAges = new float[maxParticles];
@@ -505,8 +502,8 @@ namespace RENNOTIA
       }
 
       /** Initialize resources for DirectX. */
-      int vertexBufferSize = (VertexPosition.SizeInBytes + 4 + 4 + 4 + 12) * maxParticles;
-      // Buffer size is the 40-byte stride times maxParticles. MaxParticles has to be set before
+      int vertexBufferSize = ParticleVertex.SizeInBytes * maxParticles;
+      // Buffer size is the 36-byte stride times maxParticles. MaxParticles has to be set before
       // Initialize, since changing it later leaves the arrays and buffer at their old size.
       vertexBuffer = new DynamicVertexBuffer(base.GraphicsDevice, vertexBufferSize, BufferUsage.Points | BufferUsage.WriteOnly);
       vertexBuffer.SetData(vertices);
@@ -532,8 +529,7 @@ namespace RENNOTIA
         }
       }
 
-      int setDataLength = VertexPosition.SizeInBytes + 4 + 4 + 4 + 12;
-      vertexBuffer.SetData<ParticleVertex>(0, vertices, 0, maxParticles, setDataLength, SetDataOptions.Discard);
+      vertexBuffer.SetData<ParticleVertex>(0, vertices, 0, maxParticles, ParticleVertex.SizeInBytes, SetDataOptions.Discard);
  
     }
 
@@ -574,7 +570,7 @@ namespace RENNOTIA
         GraphicsDevice.RenderState.DepthBufferWriteEnable = false;
         GraphicsDevice.RenderState.AlphaBlendEnable = true;
         Game.GraphicsDevice.VertexDeclaration = vertexDeclaration;
-        Game.GraphicsDevice.Vertices[0].SetSource(vertexBuffer, 0, VertexPosition.SizeInBytes + 4 + 4 + 4 + 12);
+        Game.GraphicsDevice.Vertices[0].SetSource(vertexBuffer, 0, ParticleVertex.SizeInBytes);
         
         /** Only set the effect paramaters once, since we are only using one technique in one pass. */
         if (resendParams)

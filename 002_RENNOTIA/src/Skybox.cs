@@ -14,7 +14,7 @@ namespace RENNOTIA
 
         private Effect effect;
         private VertexBuffer vertexBuffer;
-        private TextureCube texture, texture2;
+        private TextureCube texture, nextTexture;
 
         private VertexDeclaration vertexDeclaration;
 
@@ -109,7 +109,7 @@ namespace RENNOTIA
                 // transitionTime to 0 makes Draw use a blend of 0.
                 if (transitionTimer >= transitionTime)
                 {
-                    texture = texture2;
+                    texture = nextTexture;
                     transitionTime = 0;
                 }
             }
@@ -201,7 +201,7 @@ namespace RENNOTIA
             this.transitionTimer = 0;
             this.transitionTime = transitionTime;
 
-            texture2 = Game.Content.Load<TextureCube>("skybox//" + textureContentName);
+            nextTexture = Game.Content.Load<TextureCube>("skybox//" + textureContentName);
         }
 
         public override void Draw(GameTime gameTime)
@@ -228,7 +228,7 @@ namespace RENNOTIA
                 // Blend fraction from 0 to 1. For example, 500 ms into a 2000 ms transition gives
                 // 0.25.
                 effect.Parameters["xBlendAmount"].SetValue(transitionTimer / transitionTime);
-                effect.Parameters["xCubeTexture2"].SetValue(texture2);
+                effect.Parameters["xCubeTexture2"].SetValue(nextTexture);
             }
             else
             {

@@ -31,8 +31,8 @@ namespace RENNOTIA
     {
       new VertexElement
       (
-        0,  // Offset
         0,  // Stream
+        0,  // Offset
         VertexElementFormat.Vector3,  // Type
         VertexElementMethod.Default,  // Method
         VertexElementUsage.Position,  // Usage
