@@ -243,8 +243,6 @@ namespace RENNOTIA
 			if (!active)
 				return;
 
-			float ShipZ = ShipGame.Player.Position.Z;
-
 			foreach (ModelMesh mesh in model.Meshes)
 			{
 				foreach (Effect effect in mesh.Effects)
@@ -279,10 +277,10 @@ namespace RENNOTIA
 				return;
 			
 			//Rotate the model around all 3 axes.
-			float elapsedTime = (float) gameTime.ElapsedGameTime.TotalSeconds * 50;
-			xRotation += xRotationVelocity * elapsedTime;
-			yRotation += yRotationVelocity * elapsedTime;
-			zRotation += zRotationVelocity * elapsedTime;
+			float timeMult = (float) gameTime.ElapsedGameTime.TotalSeconds * 50;
+			xRotation += xRotationVelocity * timeMult;
+			yRotation += yRotationVelocity * timeMult;
+			zRotation += zRotationVelocity * timeMult;
 
 			//Increase the velocity a bit.
 			if (acceleration != Vector3.Zero)

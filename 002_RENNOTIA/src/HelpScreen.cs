@@ -140,9 +140,9 @@ namespace RENNOTIA
 
             rocketPickup = new HelpScreenPickup(shipGame);
             rocketPickup.ContentName = "Models//Player//Pickup//PlayerMissile01";
-            // EmitterColor and HueShift are read inside Initialize, so they must be set before it
-            // runs. XRotation, on the other hand, is only read when Transform is built, so setting
-            // it after Initialize still works.
+            // EmitterColor is read inside Initialize, so it must be set before it runs. XRotation,
+            // on the other hand, is only read when Transform is built, so setting it after
+            // Initialize still works.
             rocketPickup.EmitterColor = Color.Red;
             rocketPickup.Initialize();
             rocketPickup.XRotation = 90f;

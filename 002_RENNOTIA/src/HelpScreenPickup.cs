@@ -102,8 +102,7 @@ namespace RENNOTIA
                 // Applies the model's root bone transform first, then scale, then rotation (angles
                 // stored in degrees), and translation last. This way the model spins about its own
                 // origin before it is moved into place.
-                Matrix transform = transforms[0] * Matrix.CreateScale(scale) * Matrix.CreateFromYawPitchRoll(MathHelper.ToRadians(yRotation), MathHelper.ToRadians(xRotation), MathHelper.ToRadians(zRotation)) * Matrix.CreateTranslation(position);
-                return transform;
+                return transforms[0] * Matrix.CreateScale(scale) * Matrix.CreateFromYawPitchRoll(MathHelper.ToRadians(yRotation), MathHelper.ToRadians(xRotation), MathHelper.ToRadians(zRotation)) * Matrix.CreateTranslation(position);
             }
         }
         #endregion

@@ -143,7 +143,7 @@ namespace RENNOTIA
 		public override void Update(GameTime gameTime)
 		{
 			// The pickup freezes in every state except Playing, yet Draw still shows it outside
-			// Loading.
+			// MainMenu.
 			if (ShipGame.GameState != GameState.Playing)
 				return;
 			if (!active)

@@ -112,9 +112,8 @@ namespace RENNOTIA
             diffPicker.Options.Add(new MenuItemValue("Normal", "normal"));
             diffPicker.Options.Add(new MenuItemValue("Hard", "hard"));
             diffPicker.Options.Add(new MenuItemValue("Chaos", "chaos"));
-            // Index 1 is "normal"; the handler is not called for this default, so the game's
-            // starting hit points stay whatever ShipGame already holds until the player changes
-            // difficulty.
+            // Index 1 is "normal"; setting it calls the handler at once, so the game starts on
+            // normal hit points.
             diffPicker.SelectedIndex = 1;
             optionsMenu.Items.Add(diffPicker);
 
@@ -123,8 +122,8 @@ namespace RENNOTIA
             livesPicker.Options.Add(new MenuItemValue("3", 3));
             livesPicker.Options.Add(new MenuItemValue("5", 5));
             livesPicker.Options.Add(new MenuItemValue("7", 7));
-            // Index 1 selects 3 lives as the shown default; as with difficulty, StartLives is only
-            // written once the picker changes.
+            // Index 1 selects 3 lives; as with difficulty, setting it calls the handler, which
+            // writes StartLives.
             livesPicker.SelectedIndex = 1;
             optionsMenu.Items.Add(livesPicker);
 
@@ -563,8 +562,8 @@ namespace RENNOTIA
 
             if (fadeIn || fadeOut)
             {
-                float i = fade.GetNext().X;
-                ShipGame.ColorizeComponent.ColorizeAmount = i;
+                float fadeAmount = fade.GetNext().X;
+                ShipGame.ColorizeComponent.ColorizeAmount = fadeAmount;
                 if (fadeOut)
                 {
                     ShipGame.ColorizeComponent.Color = Color.Black;
@@ -578,9 +577,9 @@ namespace RENNOTIA
                 if (fadeOut)
                 {
 
-                    // Music volume falls linearly with the fade, from 0.75 at i = 0 to 0 at i = 1,
-                    // clamped to that range.
-                    bgMusicInstance.Volume = Math.Max(Math.Min(.75f, .75f * (1.0f - i)), 0.0f);
+                    // Music volume falls linearly with the fade, from 0.75 at fadeAmount = 0 to 0 at
+                    // fadeAmount = 1, clamped to that range.
+                    bgMusicInstance.Volume = Math.Max(Math.Min(.75f, .75f * (1.0f - fadeAmount)), 0.0f);
                 }
 
                 if (!fade.Running)
@@ -616,8 +615,7 @@ namespace RENNOTIA
                 intro.Update(gameTime);
                 if (intro.Complete)
                 {
-                    // Checked each frame while the intro plays, so StartGame must move the game
-                    // state away from the main menu or this repeats.
+                    // The show stops playing as it completes, so this runs once.
                     ShipGame.StartGame();
                 }
             }

@@ -135,7 +135,7 @@ namespace RENNOTIA.Menu
                 selectedIndex = 0;
 
             // Read from the one active controller only, so other pads cannot drive the menu.
-            GamePadState nodState = GamePad.GetState(ShipGame.ActiveControllerIndex);
+            GamePadState padState = GamePad.GetState(ShipGame.ActiveControllerIndex);
 
             // Rotation advances by elapsed seconds and is passed straight to SpriteBatch as
             // radians, so the cursor turns about one radian per second; the 360 wrap only keeps
@@ -148,9 +148,9 @@ namespace RENNOTIA.Menu
             #region Up/Down Input
             // Right moves the selection in a horizontal menu, and in a vertical menu it steps the
             // value of a picker item instead.
-            if ((nodState.DPad.Right == ButtonState.Pressed &&
+            if ((padState.DPad.Right == ButtonState.Pressed &&
                 previousPadState.DPad.Right == ButtonState.Released) ||
-                (nodState.ThumbSticks.Left.X > lsCutoff &&
+                (padState.ThumbSticks.Left.X > lsCutoff &&
                 previousPadState.ThumbSticks.Left.X <= lsCutoff))
             {
                 if (horizontalLayout)
@@ -168,9 +168,9 @@ namespace RENNOTIA.Menu
                 
             }
 
-            if ((nodState.DPad.Left == ButtonState.Pressed &&
+            if ((padState.DPad.Left == ButtonState.Pressed &&
                 previousPadState.DPad.Left == ButtonState.Released) ||
-                (nodState.ThumbSticks.Left.X < -lsCutoff &&
+                (padState.ThumbSticks.Left.X < -lsCutoff &&
                 previousPadState.ThumbSticks.Left.X >= -lsCutoff))
             {
                 if (horizontalLayout)
@@ -191,18 +191,18 @@ namespace RENNOTIA.Menu
             // them.
             if (!horizontalLayout)
             {
-                if ((nodState.DPad.Down == ButtonState.Pressed &&
+                if ((padState.DPad.Down == ButtonState.Pressed &&
                     previousPadState.DPad.Down == ButtonState.Released) ||
-                    (nodState.ThumbSticks.Left.Y < -lsCutoff &&
+                    (padState.ThumbSticks.Left.Y < -lsCutoff &&
                     previousPadState.ThumbSticks.Left.Y >= -lsCutoff))
                 {
                     selectedIndex = (selectedIndex + 1) % items.Count;
                     cursorMoved.Play();
                 }
 
-                if ((nodState.DPad.Up == ButtonState.Pressed &&
+                if ((padState.DPad.Up == ButtonState.Pressed &&
                     previousPadState.DPad.Up == ButtonState.Released) ||
-                    (nodState.ThumbSticks.Left.Y > lsCutoff &&
+                    (padState.ThumbSticks.Left.Y > lsCutoff &&
                     previousPadState.ThumbSticks.Left.Y <= lsCutoff))
                 {
                     selectedIndex = (items.Count +
@@ -213,7 +213,7 @@ namespace RENNOTIA.Menu
             #endregion
 
             #region Menu Item Selection
-            if (nodState.Buttons.A == ButtonState.Pressed &&
+            if (padState.Buttons.A == ButtonState.Pressed &&
                 previousPadState.Buttons.A == ButtonState.Released)
             {
                 itemSelected.Play();
@@ -226,7 +226,7 @@ namespace RENNOTIA.Menu
 
             // Saved after every test so the next frame can detect newly pressed buttons and stick
             // crossings.
-            previousPadState = nodState;
+            previousPadState = padState;
 
             base.Update(gameTime);
 

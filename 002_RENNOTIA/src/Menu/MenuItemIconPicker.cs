@@ -67,7 +67,7 @@ namespace RENNOTIA.Menu
                 else
                 {
                     spriteBatch.DrawString(font, "N/A", itemPosition, Color.White);
-                    itemPosition.X += 60 + (64);
+                    itemPosition.X += 60 + iconWidth;
                 }
             }
         }

@@ -1,7 +1,7 @@
 namespace RENNOTIA.Menu
 {
     /// <summary>
-    /// MenuItemValue is used to store the value for a MenuValue that the menu will eventually return.
+    /// MenuItemValue is used to store the value for an option of a MenuItemValuePicker that the menu will eventually return.
     /// </summary>
     public class MenuItemValue
     {

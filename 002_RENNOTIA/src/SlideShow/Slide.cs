@@ -102,8 +102,8 @@ namespace RENNOTIA.SlideShow
         public void StartTransitionIn()
         {
             state = SlideState.TransitionIn;
-            // Fades over 0.5 of whatever unit InterpolationAnimation uses; opacity starts at 0 so
-            // the first frame before Update runs does not flash at full strength.
+            // Fades at speed 0.5 of InterpolationAnimation, about 34 updates; opacity starts at 0
+            // so the first frame before Update runs does not flash at full strength.
             animation.Play(new Vector3(0), new Vector3(1), 0.5f);
             opacity = 0.0f;
         }
