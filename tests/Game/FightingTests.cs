@@ -10,11 +10,11 @@ using Xunit;
 namespace Tests.Game
 {
     /// <summary>
-    /// Jobs 10 to 12: flying and fighting, chains and the chaos shift, pickups.
+    /// Flying and fighting, chains and the chaos shift, pickups.
     /// </summary>
     public class FightingTests
     {
-        /// <summary>Job 10: steer, turbo, roll, fire, bank, shoot down and ram; the squads fire and charge.</summary>
+        /// <summary>Steer, turbo, roll, fire, bank, shoot down and ram; the squads fire and charge.</summary>
         [Fact]
         public void FlyingAndFighting()
         {
@@ -97,7 +97,7 @@ namespace Tests.Game
             }
         }
 
-        /// <summary>Job 11: kills close together chain and multiply their score; a chain of eight starts the chaos shift.</summary>
+        /// <summary>Kills close together chain and multiply their score; a chain of eight starts the chaos shift.</summary>
         [Fact]
         public void ChainsAndChaosShift()
         {
@@ -126,7 +126,7 @@ namespace Tests.Game
             }
         }
 
-        /// <summary>Job 12: health, a life and the base weapon are picked up; sub-weapons come only in the full game.</summary>
+        /// <summary>Health, a life and the base weapon are picked up; sub-weapons come only in the full game.</summary>
         [Fact]
         public void Pickups()
         {
